@@ -1,0 +1,6 @@
+using Mirror;
+
+public interface IInteractable
+{
+    void OnInteract(NetworkIdentity _netID);
+}

@@ -1,0 +1,4 @@
+public enum MainMenuCondition : byte
+{
+    MainMenu, CharacterSelect, CharacterCreation, ServerMenu, AboutMenu, In_Game
+}

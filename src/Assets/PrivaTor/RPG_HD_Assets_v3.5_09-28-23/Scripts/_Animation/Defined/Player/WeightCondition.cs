@@ -1,0 +1,4 @@
+public enum WeightCondition : byte
+{
+    None, Encumbered
+}

@@ -1,0 +1,4 @@
+public enum MouthCondition : byte
+{
+    Closed, Open, Hurt, Happy, Pissed,
+}

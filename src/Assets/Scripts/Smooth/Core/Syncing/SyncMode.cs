@@ -1,0 +1,7 @@
+namespace Smooth
+{
+    public enum SyncMode
+    {
+        XYZ, XY, XZ, YZ, X, Y, Z, NONE
+    }
+}

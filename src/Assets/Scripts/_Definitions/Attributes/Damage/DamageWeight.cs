@@ -1,0 +1,4 @@
+public enum DamageWeight : byte
+{
+    Light, Medium, Heavy
+}

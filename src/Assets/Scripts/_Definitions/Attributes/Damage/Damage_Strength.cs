@@ -1,0 +1,4 @@
+public enum Damage_Strength : byte
+{
+    Weak, Normal, Strong
+}

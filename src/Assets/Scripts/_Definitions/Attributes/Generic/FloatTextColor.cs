@@ -1,0 +1,4 @@
+public enum FloatTextColor : int
+{
+    Miss, Damage, PlayerTakeDamage, Exp, Heal,
+}

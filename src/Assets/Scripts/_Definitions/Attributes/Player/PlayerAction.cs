@@ -1,0 +1,4 @@
+public enum PlayerAction : byte
+{
+    Idle, Attacking, Blocking, Casting, Interacting
+}

@@ -1,0 +1,4 @@
+public enum PlayerCondition : byte
+{
+    Connecting, Spawning, Active, Dead
+}

@@ -1,0 +1,4 @@
+public enum WeaponSheathCondition : byte
+{
+    Sheathed, Unsheathed
+}

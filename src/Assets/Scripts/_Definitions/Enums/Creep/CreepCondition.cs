@@ -1,0 +1,4 @@
+public enum CreepCondition : byte
+{
+    Active, Dead, Spawning
+}

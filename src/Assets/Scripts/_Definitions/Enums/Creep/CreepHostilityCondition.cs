@@ -1,0 +1,4 @@
+public enum CreepHostilityCondition : byte
+{
+    Neutral, Hostile, Pack
+}

@@ -1,0 +1,4 @@
+public enum GameCondition : byte
+{
+    Loading_Game, In_Game
+}

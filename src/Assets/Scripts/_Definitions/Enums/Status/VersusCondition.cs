@@ -1,0 +1,4 @@
+public enum VersusCondition : byte
+{
+    Pve, Pvp
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public struct MaxInventorySlotStruct
+{
+    public int _maxEquipmentSlots;
+    public int _maxConsumableItemSlots;
+    public int _maxTradeItemSlots;
+}

@@ -1,0 +1,4 @@
+public enum ItemRarity : byte
+{
+    Trash, Common, Rare, Exotic
+}

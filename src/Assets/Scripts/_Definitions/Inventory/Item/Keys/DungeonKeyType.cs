@@ -1,0 +1,4 @@
+public enum DungeonKey_Type : int
+{
+    Ruby, Sapphire, Emerald
+}

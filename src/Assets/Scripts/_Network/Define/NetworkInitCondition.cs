@@ -1,0 +1,4 @@
+public enum NetworkInitCondition : byte
+{
+    Singleplayer, Host_Multiplayer, Join_Multiplayer
+}

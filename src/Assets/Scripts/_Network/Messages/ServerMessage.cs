@@ -1,0 +1,7 @@
+using Mirror;
+using UnityEngine;
+
+public struct ServerMessage : NetworkMessage
+{
+    public string servMsg;
+}

@@ -1,0 +1,4 @@
+public enum SkillControlType : byte
+{
+    Standard, Channel, HoldKeyDown, HoldAndReleaseKey, Passive
+}

@@ -1,0 +1,4 @@
+public enum SkillTargetType : byte
+{
+    TargetAll, TargetEnemy, TargetFriendly
+}

@@ -1,0 +1,4 @@
+public enum SkillType : byte
+{
+    Offensive, Utility, Support
+}

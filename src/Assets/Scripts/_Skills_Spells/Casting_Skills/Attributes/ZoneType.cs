@@ -1,0 +1,4 @@
+public enum ZoneType : byte
+{
+    Safe, Field, Dungeon, Arena
+}

@@ -1,0 +1,15 @@
+public enum GroundMaterial
+{
+    Basic,
+    Stone,
+    Grass,
+    Water,
+    Wood,
+}
+
+public enum BlendMode : byte
+{
+    Multiply,
+    Overlay,
+    Screen
+}
