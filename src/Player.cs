@@ -53,12 +53,12 @@ public class Player : NetworkBehaviour
             _pVisual._raceModelRenderMod.Tint_Shader(Color.red);
             _pVisual._raceModelRenderMod._RefreshShader = false;
             _pVisual._hurtCloudEffect.Play();
-            _pVisual._playerRaceModel.Set_EyeCondition(PlayerRaceModel.EyeCondition.Hurt, 0f);
+            _pVisual._playerRaceModel.Set_EyeCondition(EyeCondition.Hurt, 0f);
         }
         else
         {
             _pVisual._raceModelRenderMod.Enable_RefreshShader();
-            _pVisual._playerRaceModel.Set_EyeCondition(PlayerRaceModel.EyeCondition.Hurt, 2.25f);
+            _pVisual._playerRaceModel.Set_EyeCondition(EyeCondition.Hurt, 2.25f);
         }
     }
     void OnPlayerIFrame(bool _oldBool, bool _newBool) { } //hook that fires once the _inIFrame boolean value is changed.

@@ -54,7 +54,7 @@ public class PlayerInteract : NetworkBehaviour
                 return true;
             }
             // If player is currently attempting any kind of action... (Do Not Allow)
-            else if (_player._currentPlayerAction != PlayerAction.None || _player._currentPlayerCondition != PlayerCondition.Active)
+            else if (_player._currentPlayerAction != PlayerAction.Idle || _player._currentPlayerCondition != PlayerCondition.Active)
             {
                 return true;
             }

@@ -327,7 +327,7 @@ public class PlayerRaceModel : MonoBehaviour
         if (GetComponentInParent<PlayerVisual>())
         {
             PlayerVisual _playerVisual = GetComponentInParent<PlayerVisual>();
-            if (_playerVisual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.None)
+            if (_playerVisual.isLocalPlayer && Player._mainPlayer._currentPlayerAction != PlayerAction.Idle)
                 return;
             PlayerCombat _playerCombat = GetComponentInParent<PlayerCombat>();
             if (_playerCombat._isAirAttacked)

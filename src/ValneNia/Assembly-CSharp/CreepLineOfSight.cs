@@ -22,7 +22,7 @@ public class CreepLineOfSight : MonoBehaviour
 		{
 			return;
 		}
-		if (this._baseCreep._currentCreepCondition != CreepCondition.Alive)
+		if (this._baseCreep._currentCreepCondition != CreepCondition.Active)
 		{
 			return;
 		}
@@ -68,7 +68,7 @@ public class CreepLineOfSight : MonoBehaviour
 			this._coneCollider.GetComponent<MeshCollider>().enabled = false;
 			return;
 		}
-		if (this._baseCreep._currentCreepCondition != CreepCondition.Alive)
+		if (this._baseCreep._currentCreepCondition != CreepCondition.Active)
 		{
 			this._coneCollider.GetComponent<MeshCollider>().enabled = false;
 			this._interestBuffer = 1f;

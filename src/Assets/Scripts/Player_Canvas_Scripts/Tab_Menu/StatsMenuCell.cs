@@ -192,10 +192,10 @@ public class StatsMenuCell : TabMenuCell
             AttributeListDataEntry _rowEntry = (AttributeListDataEntry)_listDataEntries[i];
             ScriptableStatAttribute _scriptableAttribute = GameManager._current._statLogics._statAttributes[i];
 
-            _scriptableAttribute.Project_AttributeCalculation(pStats, _rowEntry._heldAttributeValue, _projectionStatStruct);
+            _scriptableAttribute.Project_AttributeCalculation(pStats, _rowEntry._heldAttributeValue, ref _projectionStatStruct);
         }
 
-        pStats.Apply_EquipmentStats(_projectionStatStruct);
+        pStats.Apply_EquipmentStats(ref _projectionStatStruct);
     }
 
     public void Apply_AttributePoints()

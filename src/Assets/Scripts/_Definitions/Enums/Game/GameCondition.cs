@@ -1,4 +1,4 @@
 public enum GameCondition : byte
 {
-    Loading_Game, In_Game
+    Loading_Game, In_Game, In_Shop
 }

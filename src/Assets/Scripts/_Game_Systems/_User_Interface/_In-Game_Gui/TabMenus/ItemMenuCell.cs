@@ -527,7 +527,7 @@ public class ItemMenuCell : TabMenuCell
             return;
         }
 
-        if (_mainPlayer._currentPlayerAction != PlayerAction.None)
+        if (_mainPlayer._currentPlayerAction != PlayerAction.Idle)
         {
             return;
         }

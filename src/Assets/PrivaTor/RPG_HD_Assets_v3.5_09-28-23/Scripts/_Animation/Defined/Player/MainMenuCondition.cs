@@ -1,4 +1,4 @@
 public enum MainMenuCondition : byte
 {
-    MainMenu, CharacterSelect, CharacterCreation, ServerMenu, AboutMenu, In_Game
+    MainMenu, CharacterSelect, CharacterCreation, ServerMenu, AboutMenu, In_Game, Dedicated_Server
 }
