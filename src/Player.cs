@@ -26,6 +26,14 @@ public class Player : NetworkBehaviour
     [SyncVar] public PlayerAction _currentPlayerAction = PlayerAction.Idle;
     [SyncVar] public bool _isHostPlayer = false;
     [SyncVar(hook = nameof(OnPlayerIFrame))] public bool _inIFrame = false;
+    public string Network_nickname { get => _nickname; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _nickname, 1UL, null); }
+    public GameCondition Network_currentGameCondition { get => _currentGameCondition; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentGameCondition, 2UL, OnGameConditionChange); }
+    public PlayerCondition Network_currentPlayerCondition { get => _currentPlayerCondition; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentPlayerCondition, 4UL, OnPlayerConditionChange); }
+    public ZoneType Network_playerZoneType { get => _playerZoneType; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _playerZoneType, 16UL, null); }
+    public PlayerAction Network_currentPlayerAction { get => _currentPlayerAction; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _currentPlayerAction, 32UL, null); }
+    public bool Network_isHostPlayer { get => _isHostPlayer; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _isHostPlayer, 64UL, null); }
+    public bool Network_inIFrame { get => _inIFrame; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _inIFrame, 128UL, OnPlayerIFrame); }
+    public bool Network_isHurt { get => _isHurt; [param: System.Runtime.InteropServices.In] set => GeneratedSyncVarSetter(value, ref _isHurt, 256UL, OnPlayerHurt); }
 
     // local player status.
     [Header("Local Conditions")]

@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "subClass_", menuName = "ScriptableObjects/Entity/Player Sub Class", order = 1)]
+public class ScriptablePlayerSubClass : ScriptableObject
+{
+}

@@ -1,0 +1,7 @@
+[System.Serializable]
+public class ConditionData
+{
+	public ScriptableCondition _scriptableCondition;
+
+	public float _currentDuration;
+}

@@ -1,0 +1,5 @@
+[System.Serializable]
+public class InputControlProfile
+{
+    public string interactInput = "E";
+}

@@ -1,0 +1,44 @@
+using System.Runtime.InteropServices;
+using Mirror;
+using UnityEngine;
+using UnityEngine.SceneManagement;
+
+public class ItemObject : NetworkBehaviour, IInteractable
+{
+    [Header("Item Object")]
+    [SyncVar] public NetworkIdentity _taggedID = null;
+    public NetworkIdentity Network_taggedID { get => _taggedID; [param: In] set => GeneratedSyncVarSetter(value, ref _taggedID, 1UL, null); }
+
+    public ItemStruct _itemStruct;
+    public int _currencyDropAmount = 0;
+    public ScriptableItem _foundItem = null;
+
+    [Header("Pickup Conditions")]
+    public bool _canPickUp = true;
+    public bool _isPickedUp = false;
+    public bool _localPickup = false;
+
+    private void Start()
+    {
+        _foundItem = GameManager._current.LocateItem(_itemStruct._itemName);
+    }
+
+    public void OnInteract(NetworkIdentity _netID)
+    {
+        _isPickedUp = true;
+        if (isServer) NetworkServer.Destroy(gameObject);
+        else Destroy(gameObject);
+    }
+
+    public static ItemObject Server_DropItemObject(ItemStruct _itemStruct, int _currencyDropAmount, Vector3 _position, Scene _scene, NetworkIdentity _taggedID)
+    {
+        GameObject _obj = Instantiate(AtlyssNetworkManager._current._networkObjectLibrary._itemObject, _position, Quaternion.identity);
+        ItemObject _itemObj = _obj.GetComponent<ItemObject>();
+        _itemObj._itemStruct = _itemStruct;
+        _itemObj._currencyDropAmount = _currencyDropAmount;
+        _itemObj.Network_taggedID = _taggedID;
+        SceneManager.MoveGameObjectToScene(_obj, _scene);
+        NetworkServer.Spawn(_obj);
+        return _itemObj;
+    }
+}

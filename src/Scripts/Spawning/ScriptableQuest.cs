@@ -1,0 +1,6 @@
+using UnityEngine;
+
+[CreateAssetMenu(fileName = "quest_", menuName = "ScriptableObjects/Quest/Quest", order = 1)]
+public class ScriptableQuest : ScriptableObject
+{
+}

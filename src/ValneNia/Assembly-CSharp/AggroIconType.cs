@@ -1,0 +1,5 @@
+public enum AggroIconType : byte
+{
+	Aggro,
+	Awareness
+}

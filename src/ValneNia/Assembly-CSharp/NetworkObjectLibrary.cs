@@ -1,0 +1,9 @@
+using System;
+using UnityEngine;
+
+[Serializable]
+public class NetworkObjectLibrary
+{
+	public GameObject _creepObject;
+	public GameObject _itemObject;
+}

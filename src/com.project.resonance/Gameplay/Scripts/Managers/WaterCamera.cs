@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class WaterCamera : MonoBehaviour
+{
+    [Header("Underwater Effect")]
+    public Material Wobble = null;
+}
