@@ -41,10 +41,10 @@ public abstract class GameTest : IDisposable
     protected static T Find<T>(int i = 0) where T : UnityEngine.Object =>
         UnityEngine.Object.FindObjectsOfType<T>().OrderBy(o => o.GetInstanceID()).ElementAt(i);
 
-    // Creates a character named `name` in the first empty slot through the creation screen.
+    // Creates a character named `name` in the selected slot, from the select screen through the creation screen.
     protected static void CreateCharacter(string name)
     {
-        Run("call MainMenuManager.Set_MenuCondition 2", "frames 2", $"set CharacterCreationManager._characterNameInputField {name}",
+        Run("call MainMenuManager.Set_MenuCondition 1", "frames 2", "call MainMenuManager.Set_MenuCondition 2", "frames 2", $"set CharacterCreationManager._characterNameInputField {name}",
             "frames 30", "call CharacterCreationManager.CreateCharacter", "frames 2");
     }
 
