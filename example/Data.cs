@@ -110,6 +110,12 @@ namespace Example
             var ironSword = Weapon("Iron Sword", 5, new Vector2(3, 7), ItemRarity.Rare);
             ironSword._combatElement = fire;
             ironSword._levelRequirement = 2;
+            ironSword._itemDescription = "A plain iron blade that smoulders when swung.";
+            var ember = So<ScriptableCondition>("Ember");
+            ember._conditionName = "Ember";
+            ember._conditionDescription = "Hits may set the target alight.";
+            ember._conditionIcon = Boot.Art<Sprite>("icon_Ember");
+            ironSword._equipConditions = new[] { ember };
 
             var shield = Item<ScriptableShield>("Wooden Shield");
             shield._statArray = new StatStruct { _defense = 3 };
@@ -170,6 +176,7 @@ namespace Example
                 _defaultArmorDye = dyes[0],
                 _armorDyes = dyes,
             };
+            ironSword._attributeRequirements = new[] { new EquipAttributeRequirement { _scriptAttribute = d.Logics._statAttributes[0], _requiredAttributePoints = 6 } };
 
             d.Races = new[]
             {
@@ -189,7 +196,7 @@ namespace Example
             d.Creep._currencyDropRange = 3;
             d.Creep._itemDrops = new[] { new ItemDrop { _item = gel, _dropChance = 1f } };
             d.Creep._damageForce = 10f;
-            d.Creep._pathfindParams = new PathfindingParams();
+            d.Creep._pathfindParams = new PathfindingParams { _stoppingDistance = 3f };
             d.Creep._generalCreepAudio = new GeneralCreepAudio
             {
                 _aggroSfx = Boot.Art<AudioClip>("slime_aggro"), _painSfx = Boot.Art<AudioClip>("slime_pain"), _deathSfx = Boot.Art<AudioClip>("slime_death"),

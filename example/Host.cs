@@ -49,12 +49,13 @@ namespace Example
             }
         }
 
-        static void Hold(string key, int frames)
+        // KEY or KEY+KEY...: keys held together (walk and dash: W+LeftShift).
+        static void Hold(string keys, int frames)
         {
-            var code = Enum.Parse<KeyCode>(key, true);
-            Input.SetKey(code, true);
+            var codes = keys.Split('+').Select(k => Enum.Parse<KeyCode>(k, true)).ToArray();
+            foreach (var c in codes) Input.SetKey(c, true);
             Frames(frames);
-            Input.SetKey(code, false);
+            foreach (var c in codes) Input.SetKey(c, false);
         }
 
         // TYPE or TYPE[i]: the (i-th) active component of that type in creation order; null target for static types.
@@ -139,10 +140,12 @@ namespace Example
             for (var t = type; t != null; t = t.BaseType)
                 methods.AddRange(t.GetMethods(All | BindingFlags.DeclaredOnly).Where(x => x.Name == name));
             var method = methods.FirstOrDefault(x => x.GetParameters().Length == (arg == null ? 0 : 1))
-                ?? methods.FirstOrDefault(x => x.GetParameters().Length == 1)
+                ?? methods.FirstOrDefault(x => x.GetParameters().Length is 1 or 2)
                 ?? throw new Exception($"no method {name} on {type.Name}");
             var ps = method.GetParameters();
-            var args = ps.Length == 0 ? null : new[] { Convert(arg, ps[0].ParameterType) };
+            // two parameters: the argument's last word is the second (call Input.SetAxis Mouse X 1).
+            int sp = ps.Length == 2 ? arg?.LastIndexOf(' ') ?? -1 : -1;
+            var args = ps.Length == 0 ? null : sp > 0 ? new[] { Convert(arg[..sp], ps[0].ParameterType), Convert(arg[(sp + 1)..], ps[1].ParameterType) } : new[] { Convert(arg, ps[0].ParameterType) };
             var result = method.Invoke(method.IsStatic ? null : target, args);
             if (method.ReturnType != typeof(void) && !(result is IEnumerator)) output.WriteLine($"{spec} -> {Show(result)}");
         }
@@ -156,6 +159,14 @@ namespace Example
             if (t.IsEnum) return Enum.Parse(t, text, true);
             if (t == typeof(Vector3)) { var v = text.Trim('(', ')').Split(',').Select(x => float.Parse(x, Inv)).ToArray(); return new Vector3(v[0], v[1], v[2]); }
             if (text == "null" && !t.IsValueType) return null;
+            // an object is given by its path (`StatusEntity[1]`), plain data by its fields (`_currentDuration=12,_scriptableCondition=PATH`).
+            if (typeof(Object).IsAssignableFrom(t)) return Get(text);
+            if (t.IsClass && t.IsDefined(typeof(SerializableAttribute)))
+            {
+                var o = Activator.CreateInstance(t);
+                foreach (var p in text.Split(',').Select(x => x.Split('=', 2))) { var f = t.GetField(p[0], All); f.SetValue(o, Convert(p[1], f.FieldType)); }
+                return o;
+            }
             return System.Convert.ChangeType(text, t, Inv);
         }
 

@@ -72,6 +72,11 @@ namespace Example
             var wc = water.GetComponent<BoxCollider>();
             wc.isTrigger = true; wc.size = new Vector3(10f, 4f, 10f);
 
+            var awning = Go("Awning", null, typeof(BoxCollider));
+            awning.layer = LayerMask.NameToLayer("Ground");
+            awning.transform.position = new Vector3(-10f, 7f, -10f);
+            awning.GetComponent<BoxCollider>().size = new Vector3(6f, 1f, 6f);
+
             var bread = Interactable<ItemObject>("Bread", new Vector3(0f, 0.5f, -6f));
             bread._itemStruct = new ItemStruct { _itemName = "Bread", _quantity = 1, _maxQuantity = 99 };
 
@@ -87,6 +92,7 @@ namespace Example
         static void BuildOuterSanctum()
         {
             var map = Map("Outer Sanctum", ZoneType.Field);
+            map.gameObject.AddComponent<NetworkIdentity>();
             var field = map.gameObject.AddComponent<FieldZoneInstance>();
             field._gameSessionContainers = new GameSessionContainer[2];
             for (int i = 0; i < 2; i++)

@@ -21,6 +21,8 @@ namespace Example
             var cc = g.GetComponent<CharacterController>();
             cc.height = 4f; cc.radius = 0.8f; cc.center = Vector3.zero;
             Set(g.GetComponent<PlayerMove>(), "_playerController", cc);
+            Set(g.GetComponent<PlayerMove>(), "_baseGravityMultiplier", 2.5f);
+            Set(g.GetComponent<PlayerMove>(), "dashSpeed", 3f);
 
             var tag = Ui("NameTag", t);
             Set(g.GetComponent<Player>(), "_nicknameText", Ui("Nickname", tag.transform, typeof(Text)).GetComponent<Text>());
@@ -85,6 +87,7 @@ namespace Example
             creep._creepSubCollider = hitbox.GetComponent<SphereCollider>();
             creep._creepRB = g.GetComponent<Rigidbody>();
             creep._creepDynamicASrc = Audio("CreepAudio", g.transform);
+            creep._aggroIconAnim = Go("AggroIcon", g.transform, typeof(Animator)).GetComponent<Animator>();
 
             var sight = Go("LineOfSight", g.transform, typeof(CreepLineOfSight), typeof(CustomPrimitiveColliders.ConeCollider), typeof(MeshCollider));
             var cone = sight.GetComponent<MeshCollider>();
@@ -108,6 +111,7 @@ namespace Example
             dmg._parentObject = g;
             dmg._dmgType = DamageType.Physical;
             dmg._damageForce = 10f;
+            Set(dmg, "_applyDirectionalForce", true);
             return g;
         }
 

@@ -113,6 +113,7 @@ namespace UnityEngine
             Resources._assets.Clear();
             Input.Reset();
             Time.Reset();
+            Screen.SetResolution(1920, 1080, true);
         }
 
         internal static IEnumerable<T> AllActive<T>(Scene scene)

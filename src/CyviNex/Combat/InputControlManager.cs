@@ -35,5 +35,8 @@ public class InputControlManager : MonoBehaviour
         horiz_input = (Input.GetKey(KeyCode.D) ? 1f : 0f) - (Input.GetKey(KeyCode.A) ? 1f : 0f);
         vert_input = (Input.GetKey(KeyCode.W) ? 1f : 0f) - (Input.GetKey(KeyCode.S) ? 1f : 0f);
         altHoriz_input = Input.GetAxis("Mouse X");
+
+        // no walking while a menu is open (the zone select window lets the player walk away).
+        if (Player._mainPlayer && Player._mainPlayer._inUI && !ZoneSelectionManager._current._isOpen) horiz_input = vert_input = 0f;
     }
 }

@@ -122,6 +122,11 @@ public class CreepSpawner : NetworkBehaviour
 		{
 			return;
 		}
+		foreach (Creep creep in this._spawnedCreeps)
+		{
+			NetworkServer.UnSpawn(creep.gameObject);
+			UnityEngine.Object.Destroy(creep.gameObject);
+		}
 		this._spawnedCreeps.Clear();
 	}
 

@@ -1,5 +1,6 @@
 using Mirror;
 using UnityEngine;
+using UnityEngine.SceneManagement;
 
 [System.Serializable]
 public class ScriptableSkillRank
@@ -71,6 +72,7 @@ public class ScriptableSkill : ScriptableObject
 		if (_skillRank._skillObjectOutput)
 		{
 			GameObject _skillObj = PoolManager._current.RequestObject(_skillRank._skillObjectOutput.name, 0f);
+			SceneManager.MoveGameObjectToScene(_skillObj, _caster.gameObject.scene);
 			_skillObj.transform.SetPositionAndRotation(_caster.transform.position, _caster.transform.rotation);
 
 			ProjectileObject _projectileObj = _skillObj.GetComponent<ProjectileObject>();

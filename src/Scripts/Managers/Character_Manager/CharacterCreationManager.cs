@@ -647,23 +647,23 @@ public class CharacterCreationManager : MonoBehaviour
 
     public void Apply_HairValue(int _value)
     {
+        _currentRaceModel._SetHairIndex += _value;
         if (_value < 0)
         {
             // just decrement more if its the helmhair
-            if (_currentRaceModel._hairStyles[_currentRaceModel._SetHairIndex] == _currentRaceModel._helmHair)
+            if (_currentRaceModel._hairStyles[_currentRaceModel._SetHairIndex].gameObject == _currentRaceModel._helmHair)
             {
-                _value -= 1;
+                _currentRaceModel._SetHairIndex -= 1;
             }
         }
         if (_value > 0)
         {
             // just increment more if its the helmhair
-            if (_currentRaceModel._hairStyles[_currentRaceModel._SetHairIndex] == _currentRaceModel._helmHair)
+            if (_currentRaceModel._hairStyles[_currentRaceModel._SetHairIndex].gameObject == _currentRaceModel._helmHair)
             {
-                _value += 1;
+                _currentRaceModel._SetHairIndex += 1;
             }
         }
-        _currentRaceModel._SetHairIndex += _value;
     }
 
     public void Apply_MiscValue(int _value)
@@ -683,7 +683,7 @@ public class CharacterCreationManager : MonoBehaviour
             return;
         }
         int randHairStyleIndex = Random.Range(0, _currentRaceModel._hairStyles.Length);
-        if (_currentRaceModel._hairStyles[randHairStyleIndex] == _currentRaceModel._helmHair)
+        if (_currentRaceModel._hairStyles[randHairStyleIndex].gameObject == _currentRaceModel._helmHair)
         {
             randHairStyleIndex++;
         }
