@@ -24,6 +24,7 @@ namespace Example
             NetworkClient.Shutdown();
             NetworkServer.Shutdown();
             Engine.Reset();
+            Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Projectile"));
             Application.quitting -= OnQuit;
             Application.quitting += OnQuit;
             SceneManager.RegisterBuilder(BootScene, BuildBootScene);

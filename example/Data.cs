@@ -10,7 +10,7 @@ namespace Example
         public ScriptableSkill[] Skills;
         public ScriptableCreep Creep;
         public StatLogics Logics;
-        public GameObject Projectile;
+        public GameObject Projectile, Burst;
 
         static T So<T>(string name) where T : ScriptableObject
         {
@@ -143,10 +143,11 @@ namespace Example
             var gel = Item<ScriptableItem>("Slime Gel", 99);
             d.Items = new ScriptableItem[] { woodenSword, ironSword, shield, cap, shirt, vest, pants, chaps, cape, ring, bread, tea, gel };
 
-            d.Projectile = Boot.ProjectilePrefab();
+            d.Projectile = Boot.ProjectilePrefab("FlameBoltProjectile");
+            d.Burst = Boot.ProjectilePrefab("FlameBurstProjectile", d.Projectile);
             var bolt = Skill("Flame Bolt",
                 new ScriptableSkillRank { _manaCost = 5, _castTime = 0.5f, _coolDown = 2f, _skillObjectOutput = d.Projectile },
-                new ScriptableSkillRank { _manaCost = 6, _castTime = 0.45f, _coolDown = 1.8f, _skillObjectOutput = d.Projectile });
+                new ScriptableSkillRank { _manaCost = 6, _castTime = 0.45f, _coolDown = 1.8f, _skillObjectOutput = d.Burst });
             bolt._putawayWeapon = true;
             bolt._useGlyphEffect = true;
             var mend = Skill("Mend", new ScriptableSkillRank { _manaCost = 8, _castTime = 1f, _coolDown = 6f, _healAmount = 30 });

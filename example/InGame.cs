@@ -123,7 +123,7 @@ namespace Example
             net._networkObjectLibrary = new NetworkObjectLibrary { _creepObject = CreepPrefab(), _itemObject = ItemObjectPrefab() };
 
             var pool = Go("PoolManager", null, typeof(PoolManager)).GetComponent<PoolManager>();
-            Set(pool, "_poolPrefabs", new[] { d.Projectile });
+            Set(pool, "_poolPrefabs", new[] { d.Projectile, d.Burst });
             Set(pool, "_poolContainer", Go("Pool", pool.transform).transform);
         }
     }

@@ -41,14 +41,18 @@ namespace Example
             return g.GetComponent<T>();
         }
 
-        static CreepSpawner Spawner(string name, Vector3 position, bool byTrigger)
+        // spawns when a player comes within range (byDistance), on its trigger (byTrigger), or else always; count creeps 1-2 s apart.
+        static CreepSpawner Spawner(string name, Vector3 position, bool byTrigger, bool byDistance, int count = 1)
         {
             var s = Go(name, null, typeof(NetworkIdentity), typeof(CreepSpawner)).GetComponent<CreepSpawner>();
             s.transform.position = position;
             Set(s, "_creepToSpawn", _data.Creep);
             Set(s, "_spawnRadius", 4f);
             Set(s, "_spawnByTrigger", byTrigger);
-            Set(s, "_spawnByDistance", !byTrigger);
+            Set(s, "_spawnByDistance", byDistance);
+            Set(s, "_creepCount", count);
+            Set(s, "_timeBetweenSpawns_floor", 1);
+            Set(s, "_timeBetweenSpawns_ceiling", 3);
             Set(s, "_distanceDetectionRadius", 60f);
             return s;
         }
@@ -80,8 +84,8 @@ namespace Example
             var bread = Interactable<ItemObject>("Bread", new Vector3(0f, 0.5f, -6f));
             bread._itemStruct = new ItemStruct { _itemName = "Bread", _quantity = 1, _maxQuantity = 99 };
 
-            Spawner("CreepSpawner", new Vector3(0f, 1f, 45f), false);
-            var gated = Spawner("GatedCreepSpawner", new Vector3(45f, 1f, 45f), true);
+            Spawner("CreepSpawner", new Vector3(0f, 1f, 45f), false, true);
+            var gated = Spawner("GatedCreepSpawner", new Vector3(45f, 1f, 45f), true, false);
             var lever = Interactable<InteractTrigger>("Lever", new Vector3(-10f, 1f, 10f));
             lever._onTriggerEvent.AddListener(gated.Init_Trigger);
             var door = Interactable<InteractTrigger>("RubyDoor", new Vector3(10f, 1f, 10f));
@@ -107,7 +111,7 @@ namespace Example
             }
             var back = Interactable<Portal>("Portal", new Vector3(10f, 1f, 0f));
             back._scenePortal = new ScenePortal { _portalCaptionTitle = "To Sanctum", _subScene = "Sanctum", _spawnPointTag = "spawnPoint" };
-            Spawner("CreepSpawner", new Vector3(0f, 1f, 40f), false);
+            Spawner("CreepSpawner", new Vector3(0f, 1f, 40f), false, false, 3);
         }
     }
 }

@@ -90,6 +90,7 @@ namespace Example
             creep._aggroIconAnim = Go("AggroIcon", g.transform, typeof(Animator)).GetComponent<Animator>();
 
             var sight = Go("LineOfSight", g.transform, typeof(CreepLineOfSight), typeof(CustomPrimitiveColliders.ConeCollider), typeof(MeshCollider));
+            sight.layer = LayerMask.NameToLayer("Ignore Raycast");
             var cone = sight.GetComponent<MeshCollider>();
             cone.isTrigger = true; cone.size = new Vector3(10f, 4f, 25f); cone.center = new Vector3(0f, 0f, 12.5f);
             var los = sight.GetComponent<CreepLineOfSight>();
@@ -123,19 +124,33 @@ namespace Example
             return g;
         }
 
-        public static GameObject ProjectilePrefab()
+        // A straight bolt; with a child, a lobbed burst that falls under its gravity and spawns the child after a delay.
+        public static GameObject ProjectilePrefab(string name, GameObject child = null)
         {
-            var g = Prefab("FlameBoltProjectile", false, typeof(ProjectileObject), typeof(Rigidbody));
+            var g = Prefab(name, false, typeof(ProjectileObject));
             g.layer = LayerMask.NameToLayer("Projectile");
             g.GetComponent<Rigidbody>().useGravity = false;
             var hit = Go("Damage", g.transform, typeof(DamageCollider), typeof(SphereCollider));
+            hit.layer = g.layer;
             hit.GetComponent<SphereCollider>().isTrigger = true;
             hit.GetComponent<SphereCollider>().radius = 1f;
             var dmg = hit.GetComponent<DamageCollider>();
             dmg._dmgType = DamageType.Magical;
             Set(dmg, "_damage", 10);
-            Set(g.GetComponent<ProjectileObject>(), "_projectileVisual", Go("Visual", g.transform, typeof(ParticleSystem)));
-            Set(g.GetComponent<ProjectileObject>(), "_projectileOnStopEffect", Fx("StopEffect", g.transform));
+            dmg._damageForce = 20f;
+            Set(dmg, "_applyDirectionalForce", true);
+            var p = g.GetComponent<ProjectileObject>();
+            Set(p, "_disableDamageColliderOnStop", true);
+            var visual = Fx("Visual", g.transform);
+            Set(p, "_projectileVisual", visual.gameObject);
+            Set(dmg, "_particleSystem", visual);
+            var stop = Fx("StopEffect", g.transform);
+            var main = stop.main;
+            main.playOnAwake = false;
+            Set(p, "_projectileOnStopEffect", stop);
+            if (!child) return g;
+            Set(p, "_projectileForwardSpeed", 30f); Set(p, "_gravity", 40f); Set(p, "_projectileUpwardsForce", 10f);
+            p._delaySpawns = new[] { new DelaySpawn { _timeDelay = 0.3f, _objectToSpawn = child } };
             return g;
         }
     }

@@ -4,6 +4,7 @@ using UnityEngine;
 
 public class PlayerInventory : NetworkBehaviour
 {
+    private Player _player;
     private PlayerEquipment _pEquipment;
     private PlayerStats _pStats;
     private StatusEntity _statusEntity;
@@ -29,6 +30,7 @@ public class PlayerInventory : NetworkBehaviour
 
     private void Awake()
     {
+        _player = GetComponent<Player>();
         _pEquipment = GetComponent<PlayerEquipment>();
         _pStats = GetComponent<PlayerStats>();
         _statusEntity = GetComponent<StatusEntity>();
@@ -41,6 +43,37 @@ public class PlayerInventory : NetworkBehaviour
         _refreshItemList = false;
         TabMenu._current._itemCell.Clear_ListData();
         TabMenu._current.Create_AllItemListDataEntries();
+        Create_EquipCellEntries();
+
+        // the owner saves after each change (not while loading in), so that its character file (read by the paper doll) holds the items worn.
+        _player.Target_SaveProfile();
+
+        // quick slots holding gear follow their item into the rebuilt entries.
+        foreach (QuickItemSlot _slot in QuickItemActionBarGUI._current._quickItemSlots)
+        {
+            if (_slot._originParentIDLE)
+                _slot._originParentIDLE = (ItemListDataEntry)TabMenu._current._itemCell._listDataEntries.Find(_e => ((ItemListDataEntry)_e)._itemData == _slot._originParentIDLE._itemData);
+        }
+    }
+
+    // the equip cell lists the gear entries that it filters by type.
+    private void Create_EquipCellEntries()
+    {
+        EquipMenuCell _equipCell = TabMenu._current.GetComponentInChildren<EquipMenuCell>(true);
+        if (!_equipCell) return;
+
+        _equipCell.Clear_ListData();
+        for (int i = 0; i < _heldItems.Count; i++)
+        {
+            if (!_scriptableItems[i]._isEquipmentItem) continue;
+
+            ItemListDataEntry _entry = Instantiate(_equipCell._listDataObject_prefab, _equipCell._cell_ScrollViewContent).GetComponent<ItemListDataEntry>();
+            _entry._itemData = _heldItems[i];
+            _entry._scriptableItem = _scriptableItems[i];
+            _entry.Apply_ItemDataInfo();
+            _equipCell._listDataEntries.Add(_entry);
+        }
+        _equipCell.Refresh_EquipCells();
     }
 
     public void Refresh_ItemList() => _refreshItemList = true;

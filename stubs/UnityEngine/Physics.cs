@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine's physics (colliders, CharacterController, Rigidbody, queries, trigger messages), not Unity's code; simplification: boxes and MeshColliders (center, size) are axis-aligned boxes.
+// Stand-in for UnityEngine's physics (colliders, CharacterController, Rigidbody, queries, trigger messages, layer collision matrix), not Unity's code; simplification: boxes and MeshColliders (center, size) are axis-aligned boxes.
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -168,7 +168,7 @@ namespace UnityEngine
         public CollisionFlags Move(Vector3 motion)
         {
             if (!enabled || !gameObject.activeInHierarchy) return CollisionFlags.None;
-            var others = Physics.Colliders(gameObject.scene).Where(c => !c.isTrigger && !c.transform.IsChildOf(transform)).ToList();
+            var others = Physics.Colliders(gameObject.scene).Where(c => !c.isTrigger && !c.transform.IsChildOf(transform) && !Physics.GetIgnoreLayerCollision(gameObject.layer, c.gameObject.layer)).ToList();
             collisionFlags = CollisionFlags.None;
             int steps = Math.Clamp((int)MathF.Ceiling(motion.magnitude / MathF.Max(GetShape().r * 0.5f, 0.01f)), 1, 200);
             for (int i = 0; i < steps; i++)
@@ -217,7 +217,7 @@ namespace UnityEngine
             transform.position += velocity * dt;
             foreach (var own in cols.Where(c => !c.isTrigger && c.attachedRigidbody == this).ToList())
                 foreach (var o in cols)
-                    if (!o.isTrigger && o.attachedRigidbody == null && Shape.Push(own.GetShape(), o.GetShape(), out Vector3 n, out float depth))
+                    if (!o.isTrigger && o.attachedRigidbody == null && !Physics.GetIgnoreLayerCollision(own.gameObject.layer, o.gameObject.layer) && Shape.Push(own.GetShape(), o.GetShape(), out Vector3 n, out float depth))
                     {
                         transform.position += n * depth;
                         float into = Vector3.Dot(velocity, n);
@@ -249,6 +249,12 @@ namespace UnityEngine
         public const int DefaultRaycastLayers = ~(1 << 2);
         public static Vector3 gravity = new Vector3(0, -9.81f, 0);
         public static bool queriesHitTriggers = true;
+        static readonly HashSet<int> _ignoredLayers = new HashSet<int>();
+
+        // the layer collision matrix: pairs of layers whose colliders never touch
+        static int LayerPair(int a, int b) => Math.Min(a, b) * 32 + Math.Max(a, b);
+        public static void IgnoreLayerCollision(int layer1, int layer2, bool ignore = true) { if (ignore) _ignoredLayers.Add(LayerPair(layer1, layer2)); else _ignoredLayers.Remove(LayerPair(layer1, layer2)); }
+        public static bool GetIgnoreLayerCollision(int layer1, int layer2) => _ignoredLayers.Contains(LayerPair(layer1, layer2));
         static HashSet<(Collider, Collider)> _pairs = new HashSet<(Collider, Collider)>();
 
         public static bool Raycast(Vector3 origin, Vector3 direction, out RaycastHit hitInfo, float maxDistance = float.PositiveInfinity, int layerMask = DefaultRaycastLayers, QueryTriggerInteraction queryTriggerInteraction = QueryTriggerInteraction.UseGlobal)
@@ -314,7 +320,7 @@ namespace UnityEngine
                     for (int j = i + 1; j < cols.Count; j++)
                     {
                         Collider a = cols[i], b = cols[j];
-                        if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && Shape.Push(shapes[i], shapes[j], out _, out _)
+                        if ((a.isTrigger || b.isTrigger) && a.gameObject != b.gameObject && !GetIgnoreLayerCollision(a.gameObject.layer, b.gameObject.layer) && Shape.Push(shapes[i], shapes[j], out _, out _)
                             && (a.attachedRigidbody == null || a.attachedRigidbody != b.attachedRigidbody))
                             now.Add(a.GetInstanceID() < b.GetInstanceID() ? (a, b) : (b, a));
                     }

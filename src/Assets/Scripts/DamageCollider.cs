@@ -414,6 +414,7 @@ public class DamageCollider : MonoBehaviour
 			//this damage type must have its base changed or max hp modified to measure correctly
 			//simulating damage of this type without calculations, output is simply the damage applied to this collider
 			_damageOutput = _damage;
+			Apply_Damage(_damageable, _damageOutput, false, _combatElement);
 		}
 		else
 		{

@@ -41,6 +41,14 @@ public class ItemListDataEntry : ListDataEntry, IPointerEnterHandler, IPointerEx
         }
     }
 
+    // what dropping this entry on a quick slot does: the slot takes the item, gear keeps this entry as its origin.
+    public void Assign_QuickItemSlot(int _slotIndex)
+    {
+        QuickItemSlot _slot = QuickItemActionBarGUI._current._quickItemSlots[_slotIndex];
+        _slot._setItemName = _itemData._itemName;
+        _slot._originParentIDLE = this;
+    }
+
     public void OnPointerEnter(PointerEventData eventData)
     {
         if (!_scriptableItem._isEquipmentItem)
