@@ -55,4 +55,14 @@ public abstract class GameTest : IDisposable
         Run("call CharacterSelectManager.Select_CharacterFile", "frames 300");
         return Player._mainPlayer;
     }
+
+    // Enters alone with the creep spawners switched off, so that no creep walks into a test.
+    protected static Player EnterWithoutCreeps()
+    {
+        var player = EnterGameAlone();
+        foreach (var s in UnityEngine.Object.FindObjectsOfType<CreepSpawner>()) { s.Clear_DisableSpawner(); s.Remove_AllSpawnedCreeps(); }
+        return player;
+    }
+
+    protected static Vector3 Pos => Player._mainPlayer.transform.position;
 }

@@ -9,15 +9,6 @@ public class InteractTests : GameTest
 {
     public InteractTests() => Random.InitState(7);
 
-    // Enters Sanctum with the creep spawners cleared, so that no creep walks into these tests.
-    static Player Enter()
-    {
-        var player = EnterGameAlone();
-        foreach (var s in Object.FindObjectsOfType<CreepSpawner>()) { s.Clear_DisableSpawner(); s.Remove_AllSpawnedCreeps(); }
-        return player;
-    }
-
-    static Vector3 Pos => Player._mainPlayer.transform.position;
 
     // Runs commands and returns what the game logged meanwhile.
     static string Logs(params string[] lines)
@@ -36,7 +27,7 @@ public class InteractTests : GameTest
     [Fact]
     public void InteractKeyPicksUpTheItemOnTheGround()
     {
-        var inventory = Enter().GetComponent<PlayerInventory>();
+        var inventory = EnterWithoutCreeps().GetComponent<PlayerInventory>();
         int Breads() => inventory._heldItems.Where(i => i._itemName == "Bread").Sum(i => i._quantity);
         int held = Breads();
         Run("hold S 30");
@@ -54,7 +45,7 @@ public class InteractTests : GameTest
     [Fact]
     public void PickupAddsCurrencyRefusesFullSlotsAndLeavesOthersItems()
     {
-        var inventory = Enter().GetComponent<PlayerInventory>();
+        var inventory = EnterWithoutCreeps().GetComponent<PlayerInventory>();
         int crowns = inventory._currentCurrency;
         Drop("", 5, new Vector3(0f, 0.5f, -2f));
         Run("frames 2");
@@ -81,7 +72,7 @@ public class InteractTests : GameTest
     [Fact]
     public void InteractKeySendsThePlayerThroughAnOpenPortal()
     {
-        var player = Enter();
+        var player = EnterWithoutCreeps();
         var combat = player.GetComponent<PlayerCombat>();
         combat._currentSheathCondition = WeaponSheathCondition.Unsheathed;
         Run("hold D 30");
@@ -106,7 +97,7 @@ public class InteractTests : GameTest
     [Fact]
     public void WorldPortalOpensZoneSelectionAndSendsThePlayerToTheSelectedZone()
     {
-        var player = Enter();
+        var player = EnterWithoutCreeps();
         Run("hold W 30");
         Assert.Equal("True", Get("ZoneSelectionManager._isOpen"));
         Assert.Equal("True", Get("ZoneSelectionManager._zoneSelectElement.isEnabled"));
@@ -131,7 +122,7 @@ public class InteractTests : GameTest
     [Fact]
     public void ZoneSelectionPagesByEightClosesWhenWalkingAwayAndTethersInPlace()
     {
-        var player = Enter();
+        var player = EnterWithoutCreeps();
         var portal = Object.FindObjectOfType<WorldPortal>();
         var slots = portal._worldPortalSlots;
         portal._worldPortalSlots = Enumerable.Range(0, 10).Select(i => slots[i % 2]).ToArray();
@@ -164,7 +155,7 @@ public class InteractTests : GameTest
     [Fact]
     public void InteractKeyPullsTheLeverAndTheDoorWantsItsKey()
     {
-        Enter();
+        EnterWithoutCreeps();
         Run("hold A 23", "hold W 30");
         Assert.Equal("INTERACT", Get("InGameUI._contextPromptText"));
         Run("press E", "frames 2");
@@ -184,7 +175,7 @@ public class InteractTests : GameTest
     [Fact]
     public void FieldZonePicksASessionContainerUnlessAQuestRuns()
     {
-        Enter();
+        EnterWithoutCreeps();
         Random.InitState(3);
         Run("hold D 30", "press E", "frames 60");
         var field = Object.FindObjectOfType<FieldZoneInstance>();

@@ -8,15 +8,6 @@ public class MovementTests : GameTest
 {
     public MovementTests() => Random.InitState(7);
 
-    // Enters Sanctum with the creep spawners cleared, so that no creep walks into these tests.
-    static Player Enter()
-    {
-        var player = EnterGameAlone();
-        foreach (var s in Object.FindObjectsOfType<CreepSpawner>()) { s.Clear_DisableSpawner(); s.Remove_AllSpawnedCreeps(); }
-        return player;
-    }
-
-    static Vector3 Pos => Player._mainPlayer.transform.position;
     static PlayerMove Move => Player._mainPlayer.GetComponent<PlayerMove>();
     static float Turn(float y) => Mathf.Abs(Mathf.DeltaAngle(Player._mainPlayer.transform.eulerAngles.y, y));
     static void Place(float x, float z) => Run($"set Player._mainPlayer.transform.position ({x},2,{z})", "frames 2");
@@ -24,7 +15,7 @@ public class MovementTests : GameTest
     [Fact]
     public void MovementKeysWalkRelativeToTheCameraAndTurnThePlayer()
     {
-        Enter();
+        EnterWithoutCreeps();
         Run("hold S 8");
         Assert.Equal("Moving", Get("PlayerMove._currentMovementAction"));
         Assert.True(Turn(180f) < 1f);
@@ -42,7 +33,7 @@ public class MovementTests : GameTest
     [Fact]
     public void StrafingFacesTheCameraAndLocksOrMenusStopWalking()
     {
-        Enter();
+        EnterWithoutCreeps();
         Run("hold LeftControl+D 20");
         Assert.True(Turn(0f) < 1f);
         Assert.True(Pos.x > 7f);
@@ -76,7 +67,7 @@ public class MovementTests : GameTest
     [Fact]
     public void JumpKeyJumpsTwiceInTheAirAndLandsIdle()
     {
-        Enter();
+        EnterWithoutCreeps();
         Run("press Space", "frames 15");
         Assert.Equal("Jumping", Get("PlayerMove._currentMovementAction"));
         float first = Pos.y;
@@ -93,7 +84,7 @@ public class MovementTests : GameTest
     [Fact]
     public void HittingACeilingEndsTheRise()
     {
-        Enter();
+        EnterWithoutCreeps();
         Place(-10f, -10f); // under the awning, its underside at y = 6.5
         float top = 0f;
         Run("press Space");
@@ -107,7 +98,7 @@ public class MovementTests : GameTest
     [Fact]
     public void DashKeyRushesForTheDashTimeThenCoolsDown()
     {
-        Enter();
+        EnterWithoutCreeps();
         Place(-60f, -60f);
         Run("hold D 5", "hold D+LeftShift 1");
         Assert.Equal("Dashing", Get("PlayerMove._currentMovementAction"));
@@ -125,7 +116,7 @@ public class MovementTests : GameTest
     [Fact]
     public void DashIsRefusedWhenFatiguedBlockingOrClimbing()
     {
-        Enter();
+        EnterWithoutCreeps();
         Place(-60f, -60f);
         Run("set StatusEntity._currentStamina 0", "hold D 3");
         Run("hold D+LeftShift 1");
@@ -144,7 +135,7 @@ public class MovementTests : GameTest
     [Fact]
     public void PlayerFallsOffTheEdgeAndIsPutBackAboveTheMap()
     {
-        Enter();
+        EnterWithoutCreeps();
         Assert.Equal(2f, Pos.y, 2); // standing on the ground's top at y = 0
         Place(190f, -60f);
         Run("hold D 30", "frames 30");
@@ -160,7 +151,7 @@ public class MovementTests : GameTest
     [Fact]
     public void WalkingIntoWaterSplashesSlowsAndLetsThePlayerSwimUp()
     {
-        Enter();
+        EnterWithoutCreeps();
         var water = Player._mainPlayer.GetComponentInChildren<PlayerWater>();
         var visual = Player._mainPlayer.GetComponent<PlayerVisual>();
         var audio = Player._mainPlayer.GetComponent<PlayerSound>()._aSrcGeneral;
@@ -187,7 +178,7 @@ public class MovementTests : GameTest
     [Fact]
     public void GroundShadowSitsOnTheGroundAndHidesInOtherScenes()
     {
-        Enter();
+        EnterWithoutCreeps();
         var snap = Player._mainPlayer.GetComponentInChildren<GroundSnapPosition>();
         var shadow = snap.transform.Find("Shadow");
         Run("press Space", "frames 15");
@@ -205,7 +196,7 @@ public class MovementTests : GameTest
     [Fact]
     public void DamageHurtsGivesIFramesFlashesLowHealthAndKills()
     {
-        var player = Enter();
+        var player = EnterWithoutCreeps();
         var status = player.GetComponent<StatusEntity>();
         var visual = player.GetComponent<PlayerVisual>();
         Assert.Equal("Pip <b><color=yellow>(lv-1)</color></b>", Get("Player._mainPlayer._nicknameText"));

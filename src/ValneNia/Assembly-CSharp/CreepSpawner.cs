@@ -128,6 +128,7 @@ public class CreepSpawner : NetworkBehaviour
 			UnityEngine.Object.Destroy(creep.gameObject);
 		}
 		this._spawnedCreeps.Clear();
+		this._spawnedSingleCreep = false;
 	}
 
 	[ServerCallback]
