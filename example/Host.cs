@@ -74,7 +74,7 @@ namespace Example
             return i < list.Count ? list[i] : b >= 0 ? throw new Exception($"no active {spec}") : null;
         }
 
-        static MemberInfo Member(Type t, string name)
+        internal static MemberInfo Member(Type t, string name)
         {
             for (; t != null; t = t.BaseType)
             {

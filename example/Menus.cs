@@ -98,15 +98,7 @@ namespace Example
             Click(Get<Button>(cs, "_returnButton"), mm.Reset_MainMenuConditions);
         }
 
-        public static T Get<T>(object target, string field) where T : class
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null) return (T)f.GetValue(target);
-            }
-            throw new System.ArgumentException($"{target.GetType().Name} has no field {field}");
-        }
+        public static T Get<T>(object target, string field) where T : class => (T)Field(target, field).GetValue(target);
 
         static void BuildCamera()
         {

@@ -118,14 +118,10 @@ namespace Example
         }
 
         // Sets a private serialized field, as the inspector does.
-        public static void Set(object target, string field, object value)
-        {
-            for (var t = target.GetType(); t != null; t = t.BaseType)
-            {
-                var f = t.GetField(field, System.Reflection.BindingFlags.Instance | System.Reflection.BindingFlags.Public | System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.DeclaredOnly);
-                if (f != null) { f.SetValue(target, value); return; }
-            }
-            throw new ArgumentException($"{target.GetType().Name} has no field {field}");
-        }
+        public static void Set(object target, string field, object value) => Field(target, field).SetValue(target, value);
+
+        // A field of the target's class or its bases, private ones included (the host's own member lookup).
+        static System.Reflection.FieldInfo Field(object target, string field) =>
+            Host.Member(target.GetType(), field) as System.Reflection.FieldInfo ?? throw new ArgumentException($"{target.GetType().Name} has no field {field}");
     }
 }
