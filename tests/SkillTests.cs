@@ -261,4 +261,23 @@ public class SkillTests : GameTest
         Assert.Equal("1", Get("ProfileDataManager._characterFiles[0]._skillsProfile._skillStructs[1]._rank"));
         Assert.Equal("4", Get("ProfileDataManager._characterFiles[0]._skillsProfile._skillStructs[0]._loadoutIndex"));
     }
+
+    [Fact]
+    public void RecallTakesItsOwnCooldownAndLeavesTheLastSkillsSlotAlone()
+    {
+        var cast = Enter(100, 1);
+        Run("press Alpha1", "frames 40");
+        ToOuterSanctum();
+        Run("press T", "frames 150");
+        Assert.Equal("Sanctum", Player._mainPlayer.gameObject.scene.name);
+        Assert.Equal(0f, cast._skillCoolDowns[0]);
+        ToOuterSanctum();
+        Run("press T");
+        Assert.Equal("On Cooldown", Prompt());
+        ToOuterSanctum(); // its portal leads back: the cooldown runs out in Sanctum
+        Run("frames 1700");
+        ToOuterSanctum();
+        Run("press T", "frames 150");
+        Assert.Equal("Sanctum", Player._mainPlayer.gameObject.scene.name);
+    }
 }

@@ -492,6 +492,8 @@ public partial class PlayerCasting : NetworkBehaviour
             }
         }
 
+        _recallCurrentCooldown = Mathf.Max(0, _recallCurrentCooldown - Time.deltaTime);
+
         for (int _i = 0; _i < _skillCoolDowns.Length; _i++)
         {
             if (_skillCoolDowns[_i] > 0)
@@ -630,7 +632,8 @@ public partial class PlayerCasting : NetworkBehaviour
         _currentCastSkill.Init_SkillBehavior(_pStatus, _currentCastRank);
         _playerCastEffect.Play_CastEffect();
 
-        _skillCoolDowns[_currentCoolDownIndex] = _currentCastSkill._skillRanks[_currentCastRank]._coolDown;
+        if (_currentCastSkill == _recallSkill) _recallCurrentCooldown = _currentCastSkill._skillRanks[_currentCastRank]._coolDown;
+        else _skillCoolDowns[_currentCoolDownIndex] = _currentCastSkill._skillRanks[_currentCastRank]._coolDown;
 
         Rpc_Client_CastSkill(_currentCastSkill._skillName, _currentCastRank, _currentCoolDownIndex);
 
@@ -651,7 +654,8 @@ public partial class PlayerCasting : NetworkBehaviour
         _t.Init_SkillBehavior(_pStatus, _rankValue);
         _playerCastEffect.Play_CastEffect();
 
-        _skillCoolDowns[_cooldownIndex] = _t._skillRanks[_rankValue]._coolDown;
+        if (_t == _recallSkill) _recallCurrentCooldown = _t._skillRanks[_rankValue]._coolDown;
+        else _skillCoolDowns[_cooldownIndex] = _t._skillRanks[_rankValue]._coolDown;
 
         Reset_CastConditions();
     }
