@@ -41,6 +41,8 @@ public class PlayerInventory : NetworkBehaviour
         if (!isLocalPlayer || !TabMenu._current || ++_localPlayerFrames < 2 || !_refreshItemList) return;
 
         _refreshItemList = false;
+        // the entering character's quick slots come from its own file, before its items are listed and saved.
+        if (_localPlayerFrames == 2) QuickItemActionBarGUI._current.Load_SavedQuickSlotItems();
         TabMenu._current._itemCell.Clear_ListData();
         TabMenu._current.Create_AllItemListDataEntries();
         Create_EquipCellEntries();
@@ -48,11 +50,13 @@ public class PlayerInventory : NetworkBehaviour
         // the owner saves after each change (not while loading in), so that its character file (read by the paper doll) holds the items worn.
         _player.Target_SaveProfile();
 
-        // quick slots holding gear follow their item into the rebuilt entries.
+        // quick slots holding gear follow their item into the rebuilt entries; a slot restored by name takes the held gear of that name.
         foreach (QuickItemSlot _slot in QuickItemActionBarGUI._current._quickItemSlots)
         {
             if (_slot._originParentIDLE)
                 _slot._originParentIDLE = (ItemListDataEntry)TabMenu._current._itemCell._listDataEntries.Find(_e => ((ItemListDataEntry)_e)._itemData == _slot._originParentIDLE._itemData);
+            else
+                _slot._originParentIDLE = (ItemListDataEntry)TabMenu._current._itemCell._listDataEntries.Find(_e => ((ItemListDataEntry)_e)._scriptableItem._isEquipmentItem && ((ItemListDataEntry)_e)._itemData._itemName == _slot._setItemName);
         }
     }
 

@@ -258,4 +258,31 @@ public class InventoryTests : GameTest
         Assert.Equal("Bread", Get("QuickItemSlot[0]._setItemName"));
         Assert.Equal("Mana Tea", Get("QuickItemSlot[3]._setItemName"));
     }
+
+    [Fact]
+    public void GearInAQuickSlotIsStillUsableOnTheNextStart()
+    {
+        Enter(0);
+        Run("call ItemListDataEntry[3].Assign_QuickItemSlot 1", "call InGameUI.Disonnect_Game", "frames 60");
+        Boot.Start();
+        Run("frames 1", "call MainMenuManager.Set_MenuCondition 1", "frames 2");
+        var p = Select();
+        Assert.Equal("Wooden Sword", Get("QuickItemSlot[1]._setItemName"));
+        Run("press F2", "frames 40");
+        Assert.Null(p.GetComponent<PlayerCombat>()._equippedWeapon);
+        Run("press F2", "frames 40");
+        Assert.Equal("Wooden Sword", Get("PlayerCombat._equippedWeapon"));
+    }
+
+    [Fact]
+    public void EachCharacterEntersWithItsOwnQuickSlots()
+    {
+        Enter(0);
+        Run("call ItemListDataEntry[0].Assign_QuickItemSlot 0", "call InGameUI.Disonnect_Game", "frames 60", "call MainMenuManager.Set_MenuCondition 1", "frames 2", "call CharacterSelectListDataEntry[1].Select_CharacterData");
+        CreateCharacter("Brom");
+        Assert.Equal("Brom", Select()._nickname);
+        Assert.Equal("", Get("QuickItemSlot[0]._setItemName"));
+        Run("call InGameUI.Disonnect_Game", "frames 60", "call ProfileDataManager.Load_ProfileData 1");
+        Assert.Equal("5 [, , , , ]", Get("ProfileDataManager._characterFiles[1]._quickItemSlotProfile"));
+    }
 }

@@ -5,11 +5,6 @@ public class QuickItemActionBarGUI : MonoBehaviour
     public static QuickItemActionBarGUI _current;
     void Awake() { _current = this; }
     public QuickItemSlot[] _quickItemSlots = new QuickItemSlot[5];
-    void Start()
-    {
-        Invoke(nameof(Load_SavedQuickSlotItems), .65f);
-    }
-
     void Update()
     {
         if (!Player._mainPlayer)
