@@ -210,4 +210,12 @@ public class CreationTests : GameTest
         Assert.Equal("Imp", Saved()._appearanceProfile._setRaceTag);
         Assert.Equal("Bread:False", Assert.Single(Saved()._inventoryProfile.Select(i => $"{i._itemName}:{i._isEquipped}")));
     }
+
+    [Fact]
+    public void DyeingWithNoChestpieceDyesTheLeggings()
+    {
+        Enter(6, 0);
+        Run($"call {CC}SelectCustomizationTab 3", $"call {CC}Apply_ChestpieceValue 1", $"call {CC}Apply_ArmorDyeValue -1");
+        Assert.Equal(0.6f, Call(ED + "_armorFeetMesh.materials[0].GetFloat _Hue"));
+    }
 }

@@ -745,8 +745,10 @@ public class CharacterCreationManager : MonoBehaviour
         _eD._chestDyeIndex = _setArmorDyeIndex;
         _eD._legsDyeIndex = _setArmorDyeIndex;
         _eD._helmDyeIndex = _setArmorDyeIndex;
-        _eD.Apply_ArmorDisplay(_currentRaceModel._scriptablePlayerRace._startingChestpieces[_setChestpieceIndex]);
-        _eD.Apply_ArmorDisplay(_currentRaceModel._scriptablePlayerRace._startingLeggings[_setLeggingsIndex]);
+        if (_currentRaceModel._scriptablePlayerRace._startingChestpieces[_setChestpieceIndex] != null)
+            _eD.Apply_ArmorDisplay(_currentRaceModel._scriptablePlayerRace._startingChestpieces[_setChestpieceIndex]);
+        if (_currentRaceModel._scriptablePlayerRace._startingLeggings[_setLeggingsIndex] != null)
+            _eD.Apply_ArmorDisplay(_currentRaceModel._scriptablePlayerRace._startingLeggings[_setLeggingsIndex]);
     }
 
     private void Handle_CharacterCreationDisplay()
