@@ -72,9 +72,9 @@ namespace Example
 
             var water = Go("Water", null, typeof(BoxCollider));
             water.layer = LayerMask.NameToLayer("Water");
-            water.transform.position = new Vector3(-20f, 0f, 0f);
+            water.transform.position = new Vector3(-20f, 8f, 0f);
             var wc = water.GetComponent<BoxCollider>();
-            wc.isTrigger = true; wc.size = new Vector3(10f, 4f, 10f);
+            wc.isTrigger = true; wc.size = new Vector3(10f, 20f, 10f);
 
             var awning = Go("Awning", null, typeof(BoxCollider));
             awning.layer = LayerMask.NameToLayer("Ground");

@@ -162,11 +162,11 @@ public class MovementTests : GameTest
         Assert.Equal(-0.55f, visual._movementAnimSpeedMod, 3);
         Assert.True(Move._currentRevUpSpeed < 0f);
 
-        // in water the jump count is not capped: a third press lifts the player again.
-        Run("frames 30", "press Space", "frames 10", "press Space", "frames 10");
+        // in water the jump count is not capped: presses spaced past the landing buffer lift the player past the two-jump peak.
+        Run("frames 30", "press Space", "frames 20", "press Space", "frames 20");
         float y = Pos.y;
-        Run("press Space", "frames 5");
-        Assert.True(Pos.y > y);
+        Run("press Space", "frames 20", "press Space", "frames 20");
+        Assert.True(Pos.y > y + 3f);
 
         Run("frames 120", "hold D 60");
         Assert.False(water._isInWater);
