@@ -114,7 +114,8 @@ namespace Example
 
         public static object Get(string path) => Walk(path, out _, out _, out _);
 
-        public static void Set(string path, string text)
+        // value: a struct already changed along the path, written back into what holds it.
+        public static void Set(string path, string text, object value = null)
         {
             var cur = Walk(path, out var holder, out var m, out int index);
             switch (cur)
@@ -125,9 +126,10 @@ namespace Example
                 case Dropdown d: d.value = int.Parse(text); return;
             }
             if (m == null) throw new Exception("nothing to set");
-            if (index >= 0) { var l = (IList)holder; l[index] = Convert(text, l.GetType().IsArray ? l.GetType().GetElementType() : l.GetType().GetGenericArguments()[0]); return; }
-            if (m is FieldInfo f2) f2.SetValue(holder, Convert(text, f2.FieldType));
-            else ((PropertyInfo)m).SetValue(holder, Convert(text, ((PropertyInfo)m).PropertyType));
+            if (index >= 0) { var l = (IList)holder; l[index] = value ?? Convert(text, l.GetType().IsArray ? l.GetType().GetElementType() : l.GetType().GetGenericArguments()[0]); return; }
+            if (m is FieldInfo f2) f2.SetValue(holder, value ?? Convert(text, f2.FieldType));
+            else ((PropertyInfo)m).SetValue(holder, value ?? Convert(text, ((PropertyInfo)m).PropertyType));
+            if (holder is ValueType) Set(path[..path.LastIndexOf('.')], null, holder);
         }
 
         static void Call(string spec, string arg, TextWriter output)
