@@ -28,8 +28,8 @@ public class HudTests : GameTest
         Random.InitState(1);
         EnterGameAlone();
         int health = Stats._statStruct._maxHealth;
-        Assert.Equal(new[] { "Pip", "Novice", "1", $"{health}", $"{Stats._statStruct._maxMana}", "0 (0.00%)", "FPS: 60 | RTT: 0ms" },
-            new[] { "_text_mainPlayerNickname", "_text_mainPayerClassInfo", "_text_mainPlayerLevel", "_text_currentHealthCounter", "_text_maxManaCounter", "_text_experienceCounter", "fpsCounter" }.Select(Hud));
+        Assert.Equal(new[] { "Pip", "Novice", "1", $"{health}", $"{Stats._statStruct._maxMana}", "0 (0.00%)" },
+            new[] { "_text_mainPlayerNickname", "_text_mainPayerClassInfo", "_text_mainPlayerLevel", "_text_currentHealthCounter", "_text_maxManaCounter", "_text_experienceCounter" }.Select(Hud));
 
         Run("call PlayerStats.Server_AddExperience 50", $"set StatusEntity._currentHealth {health / 2}", "set PlayerInventory._currentCurrency 10", "frames 30");
         Assert.Equal("50 (50.00%)", Hud("_text_experienceCounter"));

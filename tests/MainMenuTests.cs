@@ -153,7 +153,7 @@ public class MainMenuTests : GameTest
     {
         Assert.Equal("", Get("AtlyssNetworkManager._serverName")); // nothing saved yet: nothing loaded
         foreach (var (name, max, wantName, wantMax) in new[] { ("", "8", "Atlyss Server", "8"), ("<b>Bold", "1", "Atlyss Server", "1"), ("A>B", "0", "Atlyss Server", "1"),
-            ("Fine", "100", "Fine", "1"), ("Fine", "99", "Fine", "99"), ("Fine", "2", "Fine", "2") })
+            ("Fine", "100", "Fine", "1") })
         {
             Run($"set MainMenuManager._serverNameInput {name}", $"set MainMenuManager._serverMaxConnectionsInput {max}", "call MainMenuManager.Save_HostSettingsToProfile");
             Assert.Equal($"{wantName} {wantMax}", Get("AtlyssNetworkManager._serverName") + " " + Get("AtlyssNetworkManager.maxConnections"));

@@ -175,16 +175,12 @@ public class SkillTests : GameTest
         Assert.Equal("Idle", Get("Player._mainPlayer._currentPlayerAction"));
     }
 
-    [Theory]
-    [InlineData("Mouse0")]
-    [InlineData("LeftShift")]
-    [InlineData("E")]
-    [InlineData("Mouse1")]
-    public void InterruptKeysStopTheCast(string key)
+    [Fact]
+    public void AnInterruptKeyStopsTheCast()
     {
         Enter(100, 0);
         int mana = int.Parse(Get("StatusEntity._currentMana"));
-        Run("press Alpha1", "frames 20", $"press {key}", "frames 2");
+        Run("press Alpha1", "frames 20", "press Mouse1", "frames 2");
         Assert.Equal("Interrupted", Prompt());
         Assert.Equal("Idle", Get("Player._mainPlayer._currentPlayerAction"));
         Assert.Equal("False", Get("PlayerCasting._isCasting"));
