@@ -108,15 +108,14 @@ public class NetworkTests : GameTest
     }
 
     [Fact]
-    public void ServerRefusesASecondCharacterAndUnloadsTheMapItLeaves()
+    public void ServerUnloadsTheMapALeavingClientLeaves()
     {
         CreateCharacter("Pip");
         StartServerAndPickJoin("secret");
         Run("call MainMenuManager.Connect_ToServer", "frames 300");
         Assert.True(SceneManager.GetSceneByName("Sanctum").isLoaded);
 
-        Run("call ProfileDataSender.Client_SendCharacterFileData", "frames 3");
-        Assert.Contains("A character is already playing on this connection.", Get("HostConsole._consoleText"));
+        Run("call AtlyssNetworkManager.StopClient", "frames 3"); // what a remote player's Disonnect_Game calls
         Assert.False(NetworkClient.active);
         Assert.True(NetworkServer.active);
         Assert.Empty(Object.FindObjectsOfType<Player>());

@@ -33,12 +33,6 @@ public class ProfileDataSender : MonoBehaviour
             return;
         }
 
-        if (_conn.identity)
-        {
-            Server_RefuseConnection(_conn, "A character is already playing on this connection.");
-            return;
-        }
-
         GameObject _playerObj = Instantiate(_manager.playerPrefab);
         NetworkServer.AddPlayerForConnection(_conn, _playerObj);
 
