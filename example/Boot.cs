@@ -25,6 +25,8 @@ namespace Example
             NetworkServer.Shutdown();
             Engine.Reset();
             Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Ignore Raycast"), LayerMask.NameToLayer("Projectile"));
+            // weapons and creeps' hitboxes meet each other and players' bodies only.
+            foreach (string layer in new[] { "Default", "Ignore Raycast", "Creep" }) Physics.IgnoreLayerCollision(LayerMask.NameToLayer("Hitbox"), LayerMask.NameToLayer(layer));
             Application.quitting -= OnQuit;
             Application.quitting += OnQuit;
             SceneManager.RegisterBuilder(BootScene, BuildBootScene);

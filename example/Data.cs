@@ -152,6 +152,7 @@ namespace Example
             bolt._useGlyphEffect = true;
             var mend = Skill("Mend", new ScriptableSkillRank { _manaCost = 8, _castTime = 1f, _coolDown = 6f, _healAmount = 30 });
             mend._strafeDirection = true;
+            mend._requireTarget = true;
             var recall = Skill("Recall", new ScriptableSkillRank { _castTime = 2f, _coolDown = 30f });
             recall._transportScene = "Sanctum";
             recall._transportSpawnTag = "spawnPoint";

@@ -66,6 +66,15 @@ namespace Example
             var ws = water.GetComponent<SphereCollider>();
             ws.isTrigger = true; ws.radius = 1f;
 
+            var weapon = Go("WeaponCollider", t, typeof(DamageCollider), typeof(SphereCollider));
+            weapon.layer = LayerMask.NameToLayer("Hitbox");
+            weapon.transform.localPosition = new Vector3(0f, 0f, 1.5f);
+            weapon.GetComponent<SphereCollider>().isTrigger = true;
+            weapon.GetComponent<SphereCollider>().radius = 1.5f;
+            weapon.GetComponent<SphereCollider>().enabled = false;
+            weapon.GetComponent<DamageCollider>()._parentObject = g;
+            Set(g.GetComponent<PlayerCombat>(), "_weaponDamageCollider", weapon.GetComponent<DamageCollider>());
+
             var snap = Go("GroundShadow", t, typeof(GroundSnapPosition));
             var shadow = Go("Shadow", snap.transform, typeof(MeshRenderer));
             Set(snap.GetComponent<GroundSnapPosition>(), "_transformObject", shadow.transform);
@@ -81,7 +90,7 @@ namespace Example
             body.height = 3f; body.radius = 1.2f;
             var creep = g.GetComponent<Creep>();
             var hitbox = Go("Hitbox", g.transform, typeof(SphereCollider));
-            hitbox.layer = g.layer;
+            hitbox.layer = LayerMask.NameToLayer("Hitbox");
             hitbox.GetComponent<SphereCollider>().radius = 1.5f;
             hitbox.GetComponent<SphereCollider>().isTrigger = true;
             creep._creepSubCollider = hitbox.GetComponent<SphereCollider>();

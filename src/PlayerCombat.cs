@@ -21,6 +21,11 @@ public class PlayerCombat : NetworkBehaviour
     [HideInInspector] public EquipData _foundWeaponEquip;
     [HideInInspector] public EquipData _foundAltWeaponEquip;
 
+    [Header("Weapon Attack")]
+    [SerializeField] private DamageCollider _weaponDamageCollider = null;
+    [SerializeField] private float _attackTime = 0.5f;
+    [SerializeField] private float _attackColliderTime = 0.25f;
+
     // re-applies the weapon display (in hand or sheathed) when the sheath condition changes.
     void OnSheathConditionChange(WeaponSheathCondition _oldCondition, WeaponSheathCondition _newCondition)
     {
@@ -40,11 +45,52 @@ public class PlayerCombat : NetworkBehaviour
     {
         if (!isLocalPlayer || _player._bufferingStatus || _player._inChat || _player._inUI) return;
 
-        // the attack key draws the weapon, and puts it away again.
-        if (_equippedWeapon && _player._currentPlayerCondition == PlayerCondition.Active && _player._currentPlayerAction == PlayerAction.Idle && Input.GetKeyDown(InputControlManager.current.attack))
+        if (_player._currentPlayerCondition != PlayerCondition.Active || _player._currentPlayerAction != PlayerAction.Idle) return;
+
+        // the attack key draws the weapon, and swings it once drawn.
+        if (_equippedWeapon && Input.GetKeyDown(InputControlManager.current.attack))
         {
-            Cmd_SetSheathCondition(_currentSheathCondition == WeaponSheathCondition.Sheathed ? WeaponSheathCondition.Unsheathed : WeaponSheathCondition.Sheathed);
+            if (_currentSheathCondition == WeaponSheathCondition.Sheathed) Cmd_SetSheathCondition(WeaponSheathCondition.Unsheathed);
+            else Cmd_InitAttack();
         }
+
+        if (!_isChargingWeapon && Input.GetKeyDown(InputControlManager.current.swapWeapon)) Cmd_SwapWeapon();
+    }
+
+    // the swing: the player attacks while the weapon's damage collider is on for a short window.
+    [Command]
+    public void Cmd_InitAttack()
+    {
+        if (!_equippedWeapon || _player._currentPlayerAction != PlayerAction.Idle) return;
+
+        _player.Network_currentPlayerAction = PlayerAction.Attacking;
+        _weaponDamageCollider._dmgType = _currentScriptableWeaponType._combatType;
+        Set_WeaponCollider(true);
+        _pVisual.Rpc_CrossFadeAnim("Attack", 0.1f, 3);
+
+        Invoke(nameof(Disable_WeaponCollider), _attackColliderTime);
+        Invoke(nameof(End_Attack), _attackTime);
+    }
+
+    private void Disable_WeaponCollider() => Set_WeaponCollider(false);
+
+    private void Set_WeaponCollider(bool _enable)
+    {
+        _weaponDamageCollider._disableCollider = !_enable;
+        _weaponDamageCollider.GetComponent<Collider>().enabled = _enable;
+    }
+
+    private void End_Attack()
+    {
+        if (_player._currentPlayerAction == PlayerAction.Attacking) _player.Network_currentPlayerAction = PlayerAction.Idle;
+    }
+
+    // swaps between the main and the alt weapon, then applies the one in use.
+    [Command]
+    public void Cmd_SwapWeapon()
+    {
+        _isUsingAltWeapon = !_isUsingAltWeapon;
+        GetComponent<PlayerEquipment>().Apply_EquipmentChange();
     }
 
     [Command]

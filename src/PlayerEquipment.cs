@@ -99,7 +99,7 @@ public class PlayerEquipment : NetworkBehaviour
         _pCombat._currentScriptableWeaponType = _pCombat._equippedWeapon ? _pCombat._equippedWeapon.weaponType : null;
     }
 
-    private void Apply_EquipmentChange()
+    public void Apply_EquipmentChange()
     {
         Apply_CombatWeapons();
         if (!_pCombat._equippedWeapon) _pCombat.Network_currentSheathCondition = WeaponSheathCondition.Sheathed;

@@ -63,9 +63,11 @@ public class PlayerStats : NetworkBehaviour
 
     public void Apply_EquipmentStats(ref StatStruct _statStruct)
     {
+        bool _isUsingAltWeapon = GetComponent<PlayerCombat>()._isUsingAltWeapon;
         for (int i = 0; i < _pInventory._heldItems.Count; i++)
         {
-            if (_pInventory._heldItems[i]._isEquipped)
+            // of the two weapons, only the one in use counts.
+            if (_pInventory._heldItems[i]._isEquipped && !(_pInventory._scriptableItems[i] is ScriptableWeapon && _pInventory._heldItems[i]._isAltWeapon != _isUsingAltWeapon))
             {
                 ScriptableStatAttribute.Add_StatStruct(ref _statStruct, _pInventory._heldItems[i]._statStruct, 1);
             }

@@ -19,6 +19,13 @@ public class PlayerTargeting : NetworkBehaviour
         {
             Set_TargetEntity(null);
         }
+
+        // the target key selects the nearest target, or clears the one held.
+        if (isLocalPlayer && !Player._mainPlayer._inChat && Input.GetKeyDown(InputControlManager.current.target))
+        {
+            if (_isTargetingEntity) Set_TargetEntity(null);
+            else Select_NearestTarget();
+        }
     }
 
     // targets the nearest living entity in this scene within range (none in range clears the target).

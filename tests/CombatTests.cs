@@ -155,6 +155,36 @@ public class CombatTests : GameTest
     }
 
     [Fact]
+    public void TheAttackKeyDrawsThenSwingsTheWeaponWhoseHitsKillTheCreepAndItSoundsEachMoment()
+    {
+        Enter();
+        var creep = Stage(20f, 20f, 0f, 20f, 23f, 0f);
+        var stats = Me.GetComponent<PlayerStats>();
+        stats._statStruct._criticalRate = 0f;
+        int hit = stats._statStruct._attack * stats._statStruct._attack / (stats._statStruct._attack + 2);
+        var range = Me.GetComponent<PlayerCombat>()._equippedWeapon._damageRange;
+        var sfx = creep._scriptCreep._generalCreepAudio;
+        System.Func<AudioClip> heard = () => creep._creepDynamicASrc.lastPlayedClip;
+        Run("press Mouse0", "frames 5");
+        Assert.Equal(("Unsheathed", 40), (Get("PlayerCombat._currentSheathCondition"), Health(creep))); // drawn, not swung
+        Run("press Mouse0", "frames 3");
+        Assert.Equal(PlayerAction.Attacking, Me._currentPlayerAction);
+        Assert.True(Me.GetComponent<PlayerVisual>()._visualAnimator.GetCurrentAnimatorStateInfo(3).IsName("Attack"));
+        Assert.InRange(40 - Health(creep), hit + (int)range.x, hit + (int)range.y);
+        Assert.Equal(sfx._aggroSfx, heard()); // hurt, then aggroed on its attacker
+        Run("frames 30");
+        Assert.Equal(PlayerAction.Idle, Me._currentPlayerAction);
+        Assert.False(Me.GetComponentInChildren<DamageCollider>().GetComponent<Collider>().enabled);
+
+        Run("press Mouse0", "frames 3");
+        Assert.Equal(sfx._painSfx, heard());
+        while (Health(creep) > 0) Run("frames 30", "press Mouse0", "frames 3");
+        Assert.Equal((CreepCondition.Dead, 60), (creep._currentCreepCondition, stats._currentExp));
+        Assert.Equal(sfx._deathSfx, heard());
+        Assert.Contains(Object.FindObjectsOfType<ItemObject>(), o => o._itemStruct._itemName == "Slime Gel" && o._taggedID == Me.netIdentity);
+    }
+
+    [Fact]
     public void AFlameBoltHitDamagesTheCreepByMagicAttackAndKnocksItBack()
     {
         Enter(100, 1);

@@ -219,15 +219,15 @@ public class HudTests : GameTest
     }
 
     [Fact]
-    public void TargetInfoShowsTheTargetedCreepOrPlayer()
+    public void TheTargetKeyShowsTheNearestCreepInTargetInfoOrClearsIt()
     {
         Random.InitState(3);
         EnterGameAlone();
-        Run("call PlayerTargeting.Select_NearestTarget", "frames 2");
+        Run("press Mouse2", "frames 2");
         Assert.Equal(0f, Alpha("TargetInfoDisplayManager._displayGroup")); // none in range
         var creep = Find<Creep>();
         var p = creep.transform.position;
-        Run($"set Player._mainPlayer.transform.position ({p.x + 3},2,{p.z})", "frames 2", "call PlayerTargeting.Select_NearestTarget", "frames 2");
+        Run($"set Player._mainPlayer.transform.position ({p.x + 3},2,{p.z})", "frames 2", "press Mouse2", "frames 2");
         Assert.Equal(1f, Alpha("TargetInfoDisplayManager._displayGroup"));
         Assert.Equal("Slime", Target("targetNameField"));
         Assert.Equal("2", Target("targetLevelCounter"));
@@ -235,6 +235,10 @@ public class HudTests : GameTest
         creep.GetComponent<StatusEntity>()._currentHealth = creep._statStruct._maxHealth / 4;
         Run("frames 1");
         Assert.Equal("0.25", Target("targetHealthFill.fillAmount"));
+        Run("press Mouse2", "frames 2");
+        Assert.Equal(0f, Alpha("TargetInfoDisplayManager._displayGroup")); // the key again clears it
+        Run("press Mouse2", "frames 2");
+        Assert.Equal(1f, Alpha("TargetInfoDisplayManager._displayGroup"));
         creep.GetComponent<StatusEntity>()._currentHealth = 0;
         Run("frames 2");
         Assert.Equal(0f, Alpha("TargetInfoDisplayManager._displayGroup")); // a dead target is dropped

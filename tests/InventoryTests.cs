@@ -188,29 +188,37 @@ public class InventoryTests : GameTest
     }
 
     [Fact]
-    public void TheAltWeaponChoiceIsKeptAndTheQuickSwapShowsItOnTop()
+    public void TheSwapKeyChangesTheWeaponInUseAndTheChoiceIsKept()
     {
         var p = Enter(0);
+        var model = p.GetComponent<PlayerVisual>()._raceModelED;
+        int attack = p.GetComponent<PlayerStats>()._statStruct._attack;
         Assert.Equal("icon_Wooden Sword", Get("QuickSwapWeaponGUI._weaponQuickSwapIcon.sprite"));
         Assert.Equal("True", Get("QuickSwapWeaponGUI._weaponQuickSwapSlot.isEnabled"));
         p._currentPlayerAction = PlayerAction.Casting;
-        Run("frames 2");
+        Run("frames 2", "press Q", "frames 2");
         Assert.Equal(Color.gray, Tint("QuickSwapWeaponGUI._weaponQuickSwapIcon"));
+        Assert.False(p.GetComponent<PlayerCombat>()._isUsingAltWeapon); // no swap while busy
         p._currentPlayerAction = PlayerAction.Idle;
 
-        // taken off and put on again while the alt weapon is in use: it goes to the alt slot.
-        Run("set PlayerCombat._isUsingAltWeapon True", "press Tab", "frames 5", "call ItemListDataEntry[3].OnPointerDown Left", "frames 30", "call ItemListDataEntry[3].OnPointerDown Left", "frames 30");
-        Assert.Equal("Wooden Sword", Get("PlayerEquipment._equips[7]._scriptableEquip"));
-        Assert.Equal("False", Get("QuickSwapWeaponGUI._weaponQuickSwapIcon.enabled"));
-        Assert.Equal("True", Get("QuickSwapWeaponGUI._altWeaponQuickSwapSlot.isEnabled"));
+        // the alt slot is empty: the sword leaves the hand and its attack the stats; a weapon put on now goes to the alt slot.
+        Run("press Mouse0", "frames 5", "press Q", "frames 5");
+        Assert.Equal(("True", "null", "Sheathed", attack - 2), (Get("QuickSwapWeaponGUI._altWeaponQuickSwapSlot.isEnabled"), Get("PlayerCombat._equippedWeapon"),
+            Get("PlayerCombat._currentSheathCondition"), p.GetComponent<PlayerStats>()._statStruct._attack));
+        Assert.False(model._rightHandWeaponRenders[0].gameObject.activeSelf || model._hipWeaponRenders[0].gameObject.activeSelf);
         Assert.Equal(1, ((MenuElement)Host.Get("QuickSwapWeaponGUI._altWeaponQuickSwapSlot")).transform.GetSiblingIndex());
-        Assert.Equal(Color.white, Tint("QuickSwapWeaponGUI._altWeaponQuickSwapIcon"));
+        Give("Iron Sword", 1);
+        Run("press Tab", "frames 5", "call ItemListDataEntry[4].OnPointerDown Left", "frames 30", "press Tab", "frames 5");
+        Assert.Equal(("Iron Sword", "Wooden Sword"), (Get("PlayerEquipment._equips[7]._scriptableEquip"), Get("PlayerEquipment._equips[6]._scriptableEquip")));
+        Run("press Q", "frames 5");
+        Assert.Equal(("Wooden Sword", attack), (Get("PlayerCombat._equippedWeapon"), p.GetComponent<PlayerStats>()._statStruct._attack));
+        Assert.True(model._hipWeaponRenders[0].gameObject.activeSelf);
 
-        Run("call InGameUI.Disonnect_Game", "frames 60");
+        Run("press Q", "frames 5", "call InGameUI.Disonnect_Game", "frames 60");
         p = Select();
         Assert.True(p.GetComponent<PlayerCombat>()._isUsingAltWeapon);
-        Assert.Equal("Wooden Sword", Get("PlayerCombat._equippedWeapon"));
-        Assert.Equal("icon_Wooden Sword", Get("QuickSwapWeaponGUI._altWeaponQuickSwapIcon.sprite"));
+        Assert.Equal("Iron Sword", Get("PlayerCombat._equippedWeapon"));
+        Assert.Equal("icon_Iron Sword", Get("QuickSwapWeaponGUI._altWeaponQuickSwapIcon.sprite"));
     }
 
     [Fact]

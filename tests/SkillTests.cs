@@ -96,7 +96,7 @@ public class SkillTests : GameTest
     public void LoadoutIsRefusedOutsideSafeZonesAndWhileCasting()
     {
         Enter(300, 1, 0);
-        Run("press Alpha2", "frames 10");
+        Run("press Alpha1", "frames 10");
         Drag(1, 3);
         Assert.Equal("Cannot Attune while Casting", Prompt());
         Assert.Equal("null", Slot(3));
@@ -136,12 +136,20 @@ public class SkillTests : GameTest
     }
 
     [Fact]
-    public void MendHealsUpToMaxHealth()
+    public void MendNeedsATargetAndHealsUpToMaxHealth()
     {
         Enter(100, 0);
         var status = Player._mainPlayer.GetComponent<StatusEntity>();
         int max = Player._mainPlayer.GetComponent<PlayerStats>()._statStruct._maxHealth;
         status._currentHealth = max - 50;
+        Run("press Alpha1");
+        Assert.Equal("No Target", Prompt());
+        // targets the creep, which is then kept far away.
+        var creep = Find<Creep>();
+        creep._suppressWandererBehavior = true;
+        Player._mainPlayer.transform.position = creep.transform.position + new Vector3(3f, 0.5f, 0f);
+        Run("press Mouse2", "frames 1");
+        creep.transform.position = new Vector3(150f, 1.5f, 150f);
         Run("press Alpha1", "frames 65");
         Assert.Equal(max - 20, status._currentHealth);
         status._currentHealth = max - 10;
@@ -162,10 +170,6 @@ public class SkillTests : GameTest
         Run("frames 20", "press Alpha1");
         Assert.Equal("On Cooldown", Prompt());
         Run("frames 130");
-        cast._skillLibrary[1]._requireTarget = true;
-        Run("frames 1", "press Alpha1");
-        Assert.Equal("No Target", Prompt());
-        cast._skillLibrary[1]._requireTarget = false;
         Player._mainPlayer.GetComponent<StatusEntity>()._currentMana = 4;
         Run("frames 1", "press Alpha1");
         Assert.Equal("Not Enough Mana", Prompt());
@@ -178,7 +182,7 @@ public class SkillTests : GameTest
     [Fact]
     public void AnInterruptKeyStopsTheCast()
     {
-        Enter(100, 0);
+        Enter(100, 1);
         int mana = int.Parse(Get("StatusEntity._currentMana"));
         Run("press Alpha1", "frames 20", "press Mouse1", "frames 2");
         Assert.Equal("Interrupted", Prompt());
@@ -192,7 +196,7 @@ public class SkillTests : GameTest
     [Fact]
     public void ReachingZeroHealthInterruptsTheCast()
     {
-        Enter(100, 0);
+        Enter(100, 1);
         Run("press Alpha1", "frames 20");
         Player._mainPlayer.GetComponent<StatusEntity>()._currentHealth = 0;
         Run("frames 2");

@@ -100,7 +100,7 @@ public class VisualTests : GameTest
         Assert.Equal(new[] { Color.white, Color.clear }, ed._rightHandWeaponRenders[0].GetComponent<MeleeWeaponTrail>()._colors);
         var sword = ((ScriptableWeapon)Item("Wooden Sword")).weaponType;
         sword._heldOnHip = false; sword._rightHandWeapon = false;
-        Run("press Mouse0", "frames 2");
+        Run("call PlayerCombat.Cmd_SetSheathCondition Sheathed", "frames 2");
         Assert.Equal((true, false), (On(ed._backWeaponRenders[0]), On(ed._hipWeaponRenders[0])));
         Run("press Mouse0", "frames 2");
         Assert.Equal((true, false), (On(ed._leftHandWeaponRenders[0]), On(ed._rightHandWeaponRenders[0])));

@@ -27,7 +27,7 @@ namespace UnityEngine
 
     public struct LayerMask
     {
-        static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "PlayerObject", "Interactable", "Cull Object Render", "Creep", "Projectile" };
+        static readonly string[] _names = { "Default", "TransparentFX", "Ignore Raycast", "", "Water", "UI", "", "", "Ground", "PlayerObject", "Interactable", "Cull Object Render", "Creep", "Projectile", "Hitbox" };
         public int value { get; set; }
         public static implicit operator int(LayerMask m) => m.value;
         public static implicit operator LayerMask(int v) => new LayerMask { value = v };

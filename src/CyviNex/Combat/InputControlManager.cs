@@ -16,6 +16,8 @@ public class InputControlManager : MonoBehaviour
     public KeyCode interact = KeyCode.E;
     public KeyCode lockDirection = KeyCode.LeftControl;
     public KeyCode statMenu = KeyCode.Tab;
+    public KeyCode target = KeyCode.Mouse2;
+    public KeyCode swapWeapon = KeyCode.Q;
     public KeyCode actionBar_0 = KeyCode.Alpha1;
     public KeyCode actionBar_1 = KeyCode.Alpha2;
     public KeyCode actionBar_2 = KeyCode.Alpha3;

@@ -107,6 +107,10 @@ public class Creep : NetworkBehaviour
 		{
 			this._creepBehavior.Behavior_OnAggro();
 		}
+		if (_new)
+		{
+			this.Play_CreepSound(this._scriptCreep._generalCreepAudio._aggroSfx);
+		}
 	}
 
 	private void OnCreepConditionChange(CreepCondition _old, CreepCondition _new)
@@ -115,7 +119,35 @@ public class Creep : NetworkBehaviour
 		{
 			this._creepObject.SetActive(_new != CreepCondition.Dead);
 		}
+		if (_new == CreepCondition.Dead)
+		{
+			this.Play_CreepSound(this._scriptCreep._generalCreepAudio._deathSfx);
+		}
 	}
+
+	#region Sound
+	[ClientRpc]
+	private void Rpc_PlayPainSound()
+	{
+		this.Play_CreepSound(this._scriptCreep._generalCreepAudio._painSfx);
+	}
+
+	[ClientRpc]
+	public void Rpc_PlayIdleSound()
+	{
+		AudioClip[] idleSfx = this._scriptCreep._generalCreepAudio._idleSfx;
+		this.Play_CreepSound(idleSfx[UnityEngine.Random.Range(0, idleSfx.Length)]);
+	}
+
+	private void Play_CreepSound(AudioClip _clip)
+	{
+		if (Player._mainPlayer && Player._mainPlayer.gameObject.scene != base.gameObject.scene)
+		{
+			return;
+		}
+		this._creepDynamicASrc.PlayOneShot(_clip, 0.45f);
+	}
+	#endregion
 
 	#region Animation
 	[Server]
@@ -173,6 +205,7 @@ public class Creep : NetworkBehaviour
 			return;
 		}
 		this._creepBehavior.Behavior_OnHurt();
+		this.Rpc_PlayPainSound();
 		bool flag = this._isSpecialCreep ? this._scriptCreep._specialCreepOverrides[this._specialCreepIndex]._specialCreepImmuneToKnockback : this._scriptCreep._immuneToKnockback;
 		if (!flag && _damage._appliedForce > 0f)
 		{

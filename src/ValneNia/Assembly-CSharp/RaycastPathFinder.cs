@@ -66,6 +66,10 @@ public class RaycastPathFinder : MonoBehaviour
 					Vector3 a = this._creep._parentCreepSpawner ? this._creep._parentCreepSpawner.transform.position : base.transform.position;
 					Vector2 vector2 = UnityEngine.Random.insideUnitCircle * pathfindParams._wanderingRadius;
 					this._wanderPoint = a + new Vector3(vector2.x, 0f, vector2.y);
+					if (this._wanderBuffer <= 0f)
+					{
+						this._creep.Rpc_PlayIdleSound();
+					}
 					this._wanderBuffer = UnityEngine.Random.Range(pathfindParams._wanderResetFloor, pathfindParams._wanderResetCeiling);
 				}
 				vector = this._wanderPoint;
