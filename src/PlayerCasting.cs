@@ -28,7 +28,7 @@ public partial class PlayerCasting
 				break;
 			case SyncList<SkillStruct>.Operation.OP_SET:
 				_playerSkillStructs[_index] = _newSkill;
-				if (isLocalPlayer && TabMenu._current && _index < TabMenu._current._skillsCell._listDataEntries.Count)
+				if (isLocalPlayer && TabMenu._current && TabMenu._current._skillsCell && _index < TabMenu._current._skillsCell._listDataEntries.Count)
 				{
 					((SkillListDataEntry)TabMenu._current._skillsCell._listDataEntries[_index])._skillStruct = _newSkill;
 				}

@@ -53,7 +53,11 @@ public class PlayerEquipment : NetworkBehaviour
     }
 
     [Command]
-    public void Cmd_UnEquipItem(int _heldIndex)
+    public void Cmd_UnEquipItem(int _heldIndex) => Server_UnEquipItem(_heldIndex);
+    #endregion
+
+    [Server]
+    public void Server_UnEquipItem(int _heldIndex)
     {
         ItemData _item = _pInventory._heldItems[_heldIndex];
 
@@ -73,7 +77,6 @@ public class PlayerEquipment : NetworkBehaviour
         _item._isEquipped = false;
         Apply_EquipmentChange();
     }
-    #endregion
 
     [Server]
     public void Server_EquipItem(ItemData _item, ScriptableEquipment _equip)

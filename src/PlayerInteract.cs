@@ -199,6 +199,18 @@ public class PlayerInteract : NetworkBehaviour
     }
 
     /// <summary>
+    /// Whether the object's collider is within the reach of the interact scan around this player. (Server)
+    /// </summary>
+    /// <param name="_target"></param>
+    bool Server_WithinInteractReach(Component _target)
+    {
+        Collider _collider = _target.GetComponent<Collider>();
+
+        // Same reach as the scan in Handle_InteractControl...
+        return _collider && Vector3.Distance(_collider.ClosestPoint(transform.position), transform.position) <= 2.35f;
+    }
+
+    /// <summary>
     /// Handles the interacting with game objects as well as supporting functions involved. (Local)
     /// </summary>
     [ClientCallback]
@@ -421,8 +433,20 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     void Cmd_InteractWithTrigger(NetworkIdentity _triggerID)
     {
+        // If id is null, skip...
+        if (_triggerID == null)
+        {
+            return;
+        }
+
         // Given locked dungeon door found...
         InteractTrigger foundTrigger = _triggerID.GetComponent<InteractTrigger>();
+
+        // If it's no trigger, can't be interacted with, was already interacted with or is out of reach, skip...
+        if (!foundTrigger || !foundTrigger._requireInteractionKey || foundTrigger._wasInteractedWith || !Server_WithinInteractReach(foundTrigger))
+        {
+            return;
+        }
 
         // Give player dungeoneering...
         PlayerDungeoneering _pDungeoneering = GetComponent<PlayerDungeoneering>();
@@ -573,6 +597,12 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     void Cmd_InteractWithPortal(NetworkIdentity _playerID, Portal _portal)
     {
+        // If it's not this player, or the portal isn't open or is out of reach, skip...
+        if (_playerID != netIdentity || !_portal || !_portal._isPortalOpen || !Server_WithinInteractReach(_portal))
+        {
+            return;
+        }
+
         // Relay request OnInteract function to server...
         _pCombat.Network_currentSheathCondition = WeaponSheathCondition.Sheathed;
 
@@ -697,8 +727,8 @@ public class PlayerInteract : NetworkBehaviour
     [Command]
     void Cmd_InteractWithItemObject(NetworkIdentity _playerID, NetworkIdentity _itemObjNetdID)
     {
-        // If id is null, skip...
-        if (_itemObjNetdID == null)
+        // If id is null, or the request isn't from this player, skip...
+        if (_itemObjNetdID == null || _playerID != netIdentity)
         {
             // Skip...
             return;
@@ -707,15 +737,15 @@ public class PlayerInteract : NetworkBehaviour
         // Retrieve item associated with ID & Call it's OnInteract function...
         ItemObject foundItemObj = _itemObjNetdID.GetComponent<ItemObject>();
 
-        // If item has been picked-up...
-        if (foundItemObj._isPickedUp)
+        // If it's no item, or item has been picked-up...
+        if (!foundItemObj || foundItemObj._isPickedUp)
         {
             // Skip...
             return;
         }
 
-        // If object is not pick-able-uppable..
-        if (!foundItemObj._canPickUp)
+        // If object is not pick-able-uppable, is privately owned by another player or is out of reach...
+        if (!foundItemObj._canPickUp || (foundItemObj.Network_taggedID && foundItemObj.Network_taggedID != netIdentity) || !Server_WithinInteractReach(foundItemObj))
         {
             // Skip...
             return;
@@ -730,6 +760,11 @@ public class PlayerInteract : NetworkBehaviour
 
             // Server side...
             _pInventory.AddCurrency(foundItemObj._currencyDropAmount);
+        }
+        else
+        {
+            // The item the client may now take with Cmd_GetItem...
+            _pInventory._pickedUpItems.Add(foundItemObj._itemStruct);
         }
 
         // Send a callback to the client...

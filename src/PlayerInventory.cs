@@ -24,6 +24,9 @@ public class PlayerInventory : NetworkBehaviour
 
     [SerializeField] private float _dropDistance = 2f;
 
+    // items the server gave this player at a pickup, not yet taken by its Cmd_GetItem (server).
+    public readonly List<ItemStruct> _pickedUpItems = new List<ItemStruct>();
+
     // local item list refresh (waits for the tab menu to have found the player).
     private bool _refreshItemList = true;
     private int _localPlayerFrames = 0;
@@ -125,6 +128,9 @@ public class PlayerInventory : NetworkBehaviour
     [Command]
     public void Cmd_GetItem(ItemStruct _itemStruct, int _slotNumber, bool _equipItem)
     {
+        // only an item that this player picked up on the server.
+        if (!_pickedUpItems.Remove(_itemStruct)) return;
+
         ScriptableItem _scriptItem = GameManager._current.LocateItem(_itemStruct._itemName);
         if (!_scriptItem) return;
 
@@ -197,7 +203,7 @@ public class PlayerInventory : NetworkBehaviour
 
         if (_item._isEquipped)
         {
-            _pEquipment.Cmd_UnEquipItem(_id);
+            _pEquipment.Server_UnEquipItem(_id);
         }
 
         ItemStruct _droppedItem = new ItemStruct

@@ -131,10 +131,11 @@ public class PlayerStats : NetworkBehaviour
     [Command]
     public void Cmd_ApplyAttributePoints(int[] _attributeValues, int[] _pointsPutIn)
     {
-        int _totalPoints = 0;
+        long _totalPoints = 0;
         for (int i = 0; i < _pointsPutIn.Length; i++) _totalPoints += _pointsPutIn[i];
 
-        if (_totalPoints > _currentAttributePoints) return;
+        // points are only put in, never taken out.
+        if (_totalPoints > _currentAttributePoints || System.Array.Exists(_pointsPutIn, _points => _points < 0)) return;
 
         for (int i = 0; i < _pointsPutIn.Length && i < _playerAttributes.Count; i++)
         {
@@ -143,7 +144,7 @@ public class PlayerStats : NetworkBehaviour
             _playerAttributes[i] = _attribute;
         }
 
-        _currentAttributePoints -= _totalPoints;
+        _currentAttributePoints -= (int)_totalPoints;
         Apply_StatStruct();
     }
     #endregion

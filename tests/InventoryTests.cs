@@ -23,7 +23,9 @@ public class InventoryTests : GameTest
 
     static void Give(string item, int quantity)
     {
-        Player._mainPlayer.GetComponent<PlayerInventory>().Cmd_GetItem(new ItemStruct { _itemName = item, _quantity = quantity }, 0, false);
+        var s = new ItemStruct { _itemName = item, _quantity = quantity };
+        Player._mainPlayer.GetComponent<PlayerInventory>()._pickedUpItems.Add(s); // as the server's pickup hands it over
+        Player._mainPlayer.GetComponent<PlayerInventory>().Cmd_GetItem(s, 0, false);
         Run("frames 2");
     }
 

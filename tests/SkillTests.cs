@@ -64,6 +64,16 @@ public class SkillTests : GameTest
     }
 
     [Fact]
+    public void RankingUpWithoutASkillsCellInTheTabMenuStillSpendsThePoint()
+    {
+        Enter(100);
+        TabMenu._current._skillsCell = null;
+        Assert.DoesNotContain("error", Run("call PlayerCasting.Cmd_UpgradeSkillRank 1", "frames 2"));
+        Assert.Equal("0", Get("PlayerStats._currentSkillPoints"));
+        Assert.Equal("Flame Bolt", Slot(0));
+    }
+
+    [Fact]
     public void RanksStopAtTheSkillsLastRankAndKeepTheSlot()
     {
         Enter(300, 0, 0, 1, 1);

@@ -22,7 +22,12 @@ public class VisualTests : GameTest
         v.Apply_NetworkedCharacterDisplay();
     }
 
-    static void Wear(PlayerVisual v, string item) => v.GetComponent<PlayerInventory>().Cmd_GetItem(new ItemStruct { _itemName = item, _quantity = 1 }, 0, true);
+    static void Wear(PlayerVisual v, string item)
+    {
+        var s = new ItemStruct { _itemName = item, _quantity = 1 };
+        v.GetComponent<PlayerInventory>()._pickedUpItems.Add(s); // as the server's pickup hands it over
+        v.GetComponent<PlayerInventory>().Cmd_GetItem(s, 0, true);
+    }
     static void TakeOff(PlayerVisual v, string item) => v.GetComponent<PlayerEquipment>().Cmd_UnEquipItem(v.GetComponent<PlayerInventory>()._heldItems.FindLastIndex(i => i._itemName == item));
     static void Send(NetworkConnectionToClient c, string map) => AtlyssNetworkManager._current._mapInstanceManager.Init_SendPeer_ToScene(c, c.identity.gameObject.scene.path, map, "spawnPoint");
     static ScriptableItem Item(string name) => GameManager._current.LocateItem(name);

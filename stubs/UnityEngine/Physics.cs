@@ -113,6 +113,14 @@ namespace UnityEngine
 
         internal virtual Shape GetShape() => new Shape { a = transform.position, b = transform.position };
 
+        // the point of the collider nearest to position (position itself when inside)
+        public Vector3 ClosestPoint(Vector3 position)
+        {
+            Shape s = GetShape();
+            float d = s.Dist(position, out Vector3 n);
+            return d <= 0 ? position : s.box ? Vector3.Max(s.a - s.b, Vector3.Min(s.a + s.b, position)) : position - n * d;
+        }
+
         internal Shape Box(Vector3 center, Vector3 size) => new Shape { box = true, a = transform.TransformPoint(center), b = Shape.Abs(Vector3.Scale(size, transform.lossyScale)) * 0.5f };
 
         internal Shape Capsule(Vector3 center, float radius, float height, int direction)

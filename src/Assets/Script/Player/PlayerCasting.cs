@@ -149,6 +149,13 @@ public partial class PlayerCasting : NetworkBehaviour
     {
         if (_player._playerZoneType != ZoneType.Safe) { return; }
 
+        //<Only A Ranked Skill Of The Library, Into A Slot Of The Ability Bar, At The Rank The Server Holds>
+        if (_libIndex < 0 || _libIndex >= _syncSkills.Count || _syncSkills[_libIndex]._rank <= 0 ||
+            _newSkillStruct._loadoutIndex < 0 || _newSkillStruct._loadoutIndex >= _skillLoadoutSlots.Length) { return; }
+
+        _newSkillStruct._skillLibraryIndex  = _libIndex;
+        _newSkillStruct._rank               = _syncSkills[_libIndex]._rank;
+
         for (int _i = 0; _i < _skillLoadoutSlots.Length; _i++)
         {
             if (_skillLoadoutSlots[_i]._skillStruct._skillLibraryIndex != _libIndex &&
@@ -421,9 +428,6 @@ public partial class PlayerCasting : NetworkBehaviour
     [Command]
     public void Cmd_InitSkill(string _skillName, int _rank, int _cooldownIndex)
     {
-        _currentCastRank         = _rank;
-        _currentCoolDownIndex   = _cooldownIndex;
-
         if (_player._currentPlayerAction != PlayerAction.Idle) { return; }
 
         ScriptableSkill _skill  = GameManager._current.LocateSkill(_skillName);
@@ -431,6 +435,16 @@ public partial class PlayerCasting : NetworkBehaviour
         {
             return;
         }
+
+        //<Only The Recall Or The Skill In That Loadout Slot, At The Slot's Rank, Off Cooldown And With The Mana For It>
+        bool _isRecall  = _skill == _recallSkill;
+        if (!_isRecall && (_cooldownIndex < 0 || _cooldownIndex >= _skillLoadoutSlots.Length || _skillLoadoutSlots[_cooldownIndex]._scriptSkill != _skill)) { return; }
+
+        _rank           = _isRecall ? 0 : _skillLoadoutSlots[_cooldownIndex]._skillStruct._rank - 1;
+        if ((_isRecall ? _recallCurrentCooldown : _skillCoolDowns[_cooldownIndex]) > 0 || _pStatus._currentMana < _skill._skillRanks[_rank]._manaCost) { return; }
+
+        _currentCastRank         = _rank;
+        _currentCoolDownIndex   = _cooldownIndex;
 
         _player.Network_currentPlayerAction  = PlayerAction.Casting;
 
