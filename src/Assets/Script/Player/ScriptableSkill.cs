@@ -50,6 +50,8 @@ public class ScriptableSkill : ScriptableObject
 
 	public void Init_SkillInput(StatusEntity _caster, int _rank)
 	{
+		// the server starts the caster's channel with this skill.
+		_caster.GetComponent<PlayerCasting>().Cast_Skill(this);
 	}
 
 	public void Init_SkillBehavior(StatusEntity _caster, int _rank)
