@@ -152,6 +152,13 @@ public class CombatTests : GameTest
         Assert.True(Me._inIFrame && Me.GetComponent<PlayerMove>()._currentMovementAction == MovementAction.Jumping); // hurt, knocked up
         Run("frames 25");
         Assert.True(creep._creepObject.GetComponentInChildren<DamageCollider>()._disableCollider);
+
+        // in order, two swings at most: Attack01, Attack02, then Attack01 again.
+        var combat = creep._creepObject.GetComponent<CombatCreep>();
+        Field(combat, "_randomizeSwingState", false); Field(combat, "_maxAttackSwings", 2); Field(combat, "_attackRate", 0.5f);
+        var seen = new HashSet<string>();
+        for (int i = 0; i < 300; i++) { Run("frames 1"); foreach (var s in new[] { "Attack01", "Attack02", "Attack03", "Attack04" }) if (Anim(creep, 1, s)) seen.Add(s); }
+        Assert.Equal(new[] { "Attack01", "Attack02" }, seen.OrderBy(s => s));
     }
 
     [Fact]
@@ -222,7 +229,7 @@ public class CombatTests : GameTest
         Assert.Equal(33, Health(creep));
         creep.Network_currentCreepCondition = CreepCondition.Spawning;
 
-        // a spawning creep's swing hurts no one, and a creep's swing never hurts another creep.
+        // a spawning creep's swing hurts no one, and a creep's swing never hurts another creep or a spawning player.
         var attack = creep._creepObject.GetComponentInChildren<DamageCollider>();
         int health = Health(Me);
         Stage(20f, 20f, 0f, 20f, 22.5f, 180f);
@@ -237,6 +244,14 @@ public class CombatTests : GameTest
         creep.Server_CrossFadeAnim("Attack02", 0.1f, 1);
         Run("frames 2");
         Assert.Equal(40, Health(victim));
+        Me.Network_currentPlayerCondition = PlayerCondition.Spawning;
+        Stage(20f, 20f, 0f, 20f, 22.5f, 180f);
+        health = Health(Me);
+        Run("frames 60");
+        creep.Server_CrossFadeAnim("Attack01", 0.1f, 1);
+        Run("frames 2");
+        Assert.Equal(health, Health(Me));
+        Me.Network_currentPlayerCondition = PlayerCondition.Active;
 
         // a persistent collider hits again once its interval has passed.
         Stage(20f, 20f, 0f, 20f, 22.5f, 180f);
@@ -250,6 +265,22 @@ public class CombatTests : GameTest
         Assert.True(once < health && Health(Me) == once);
         Run("frames 15");
         Assert.True(Health(Me) < once);
+
+        // a collider stopped by its hit limit hits again once re-enabled.
+        var trap = new GameObject("Trap", typeof(SphereCollider), typeof(DamageCollider));
+        trap.GetComponent<SphereCollider>().isTrigger = true;
+        var dc = trap.GetComponent<DamageCollider>();
+        dc._hitsToDisable = 1; Field(dc, "_isPureDamage", true); Field(dc, "_damage", 3);
+        UnityEngine.SceneManagement.SceneManager.MoveGameObjectToScene(trap, creep.gameObject.scene);
+        trap.transform.position = creep.transform.position;
+        health = Health(creep);
+        Run("frames 3");
+        int hit = health - Health(creep);
+        trap.SetActive(false);
+        Run("frames 1");
+        trap.SetActive(true);
+        Run("frames 3");
+        Assert.True(hit > 0 && Health(creep) == health - 2 * hit);
 
         // a bolt's particles break a breakable.
         var crate = new GameObject("Crate", typeof(BreakableObject));
@@ -304,5 +335,26 @@ public class CombatTests : GameTest
         Me.transform.position = new Vector3(-60f, 2f, -60f);
         Run("frames 60", "press Alpha1", "frames 32");
         Assert.Same(burst, Find<ProjectileObject>()); // taken from the pool again
+
+        // an object returned before its return time and taken again is not returned by the old timer.
+        var bolt = PoolManager._current.RequestObject("FlameBoltProjectile", 1f);
+        PoolManager._current.Init_ReturnObjectToContainer(bolt);
+        Assert.Same(bolt, PoolManager._current.RequestObject("FlameBoltProjectile", 0f));
+        Run("frames 90");
+        Assert.True(bolt.activeSelf);
+    }
+
+    [Fact]
+    public void ABoltThatHitsBeforeItsMovementDelayStaysStopped()
+    {
+        Enter(100, 1);
+        var prefab = ((GameObject[])F(PoolManager._current, "_poolPrefabs").GetValue(PoolManager._current))[0];
+        Field(prefab.GetComponent<ProjectileObject>(), "_timeBeforeMovement", 0.5f);
+        var creep = Stage(20f, 20f, 0f, 20f, 22f, 0f);
+        Run("press Alpha1", "frames 40");
+        var bolt = Find<ProjectileObject>();
+        Assert.True(Health(creep) < 40 && (bool)F(bolt, "_isStopped").GetValue(bolt));
+        Run("frames 40");
+        Assert.True(Flat(bolt.transform.position, Me.transform.position) < 1f);
     }
 }

@@ -54,6 +54,7 @@ public class DamageCollider : MonoBehaviour
 	private void OnEnable()
 	{
 		_currentHitsApplied = 0;
+		_disableCollider = false;
 
 		if (_particleSystem)
 		{
@@ -92,7 +93,7 @@ public class DamageCollider : MonoBehaviour
 	{
 		if (!_isPersistantDamage) return;
 
-		for (int i = 0; i < _pooledBuffers.Count; i++)
+		for (int i = _pooledBuffers.Count - 1; i >= 0; i--)
 		{
 			if (_pooledBuffers[i] != null)
 			{
@@ -181,6 +182,7 @@ public class DamageCollider : MonoBehaviour
 
 		//Return if the damage collider has been turned off.
 		if (_disableCollider) return;
+		_hitCreep = null;
 		
 		int _recieverLevel = 0;
 		int _recieverDefense = 0;
@@ -203,7 +205,9 @@ public class DamageCollider : MonoBehaviour
 			//if this collider was created by a creep, DO NOT HIT DEAD OR SPAWNING PLAYERS
 			if (_isParentCreep)
 			{
-				if (_isParentCreep._currentCreepCondition == CreepCondition.Dead ||
+				PlayerCondition _hitCondition = _foundPlayerStats.GetComponent<Player>()._currentPlayerCondition;
+				if (_hitCondition == PlayerCondition.Dead || _hitCondition == PlayerCondition.Spawning ||
+				_isParentCreep._currentCreepCondition == CreepCondition.Dead ||
 				_isParentCreep._currentCreepCondition == CreepCondition.Spawning)
 				{
 					return;
@@ -518,7 +522,7 @@ public class DamageCollider : MonoBehaviour
             //greater than 1.
             if (_currentHitsApplied > 0 && _damageDampenbase > 0)
             {
-                _damageOutput -= Random.Range(_damageDampenbase, _damageDampenbase + _damageDampenRange);
+                _damageOutput -= Random.Range(_damageDampenbase, _damageDampenbase + _damageDampenRange + 1);
             }
 
             //Sanity check our damage output after the damge dampening. Can never be below 1!

@@ -53,7 +53,7 @@ public class CombatCreep : CreepBehavior
 		else
 		{
 			base._baseCreep.Server_CrossFadeAnim(string.Format("Attack0{0}", (int)this._currentSwingState + 1), 0.1f, 1);
-			this._currentSwingState += 1;
+			this._currentSwingState = (CombatCreep.SwingState)(((int)this._currentSwingState + 1) % this._maxAttackSwings);
 		}
 		if (this._stopMovementWhileAttacking)
 		{

@@ -122,7 +122,7 @@ public class CreepLineOfSight : MonoBehaviour
 				if (array[i] != null && !this._isInterested && this._interestBuffer <= 0f)
 				{
 					int num = UnityEngine.Random.Range(0, 100);
-					if (num <= this._awarenessChance)
+					if (num < this._awarenessChance)
 					{
 						if (array[i].gameObject.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active)
 						{

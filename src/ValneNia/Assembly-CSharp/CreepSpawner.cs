@@ -124,6 +124,10 @@ public class CreepSpawner : NetworkBehaviour
 		}
 		foreach (Creep creep in this._spawnedCreeps)
 		{
+			if (!creep)
+			{
+				continue;
+			}
 			NetworkServer.UnSpawn(creep.gameObject);
 			UnityEngine.Object.Destroy(creep.gameObject);
 		}
@@ -252,6 +256,10 @@ public class CreepSpawner : NetworkBehaviour
 		if (this._spawnedCreeps.Count > 0)
 		{
 			yield return new WaitForSeconds(this._invokeTimeToClearDisable);
+			if (!_creep)
+			{
+				yield break;
+			}
 			NetworkServer.UnSpawn(_creep.gameObject);
 			UnityEngine.Object.Destroy(_creep._creepObject);
 			UnityEngine.Object.Destroy(_creep.gameObject);

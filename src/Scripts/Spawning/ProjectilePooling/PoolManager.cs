@@ -1,4 +1,5 @@
 using System.Collections;
+using System.Collections.Generic;
 using UnityEngine;
 
 public class PoolManager : MonoBehaviour
@@ -8,6 +9,7 @@ public class PoolManager : MonoBehaviour
     [Header("Pool Manager")]
     [SerializeField] private GameObject[] _poolPrefabs;
     [SerializeField] private Transform _poolContainer = null;
+    private readonly Dictionary<GameObject, Coroutine> _returnTimers = new Dictionary<GameObject, Coroutine>();
 
     private void Awake() => _current = this;
 
@@ -35,7 +37,8 @@ public class PoolManager : MonoBehaviour
         _obj.transform.SetParent(null);
         _obj.SetActive(true);
 
-        if (_returnTime > 0) StartCoroutine(Return_ObjectAfterTime(_obj, _returnTime));
+        if (_returnTimers.Remove(_obj, out Coroutine _oldTimer)) StopCoroutine(_oldTimer);
+        if (_returnTime > 0) _returnTimers[_obj] = StartCoroutine(Return_ObjectAfterTime(_obj, _returnTime));
         return _obj;
     }
 

@@ -274,9 +274,9 @@ public class ProjectileObject : MonoBehaviour
 
     void Init_Movement()
     {
-        _rb.velocity = _projectileUpwardsForce * 85f * Time.deltaTime * Vector3.up;
+        _rb.velocity = _projectileUpwardsForce * 85f * Time.fixedDeltaTime * Vector3.up;
 
-        var _projFwdForce = _currentProjectileForwardSpeed * 85f * Time.deltaTime * Vector3.forward;
+        var _projFwdForce = _currentProjectileForwardSpeed * 85f * Time.fixedDeltaTime * Vector3.forward;
 
         _rb.AddRelativeForce(_projFwdForce, ForceMode.VelocityChange);
 
@@ -352,6 +352,8 @@ public class ProjectileObject : MonoBehaviour
         }
 
         _currentProjectileForwardSpeed += _forwardSpeedModifyOnCollide;
+        if (_initMovement && !_isStopped)
+            _rb.AddRelativeForce(_forwardSpeedModifyOnCollide * 85f * Time.fixedDeltaTime * Vector3.forward, ForceMode.VelocityChange);
 
         _speedModfied = true;
     }
@@ -395,6 +397,7 @@ public class ProjectileObject : MonoBehaviour
         _rb.velocity = Vector3.zero;
 
         _isStopped = true;
+        CancelInvoke(nameof(Init_Movement));
 
         if (_disableDamageColliderOnStop && _dmgCollider)
         {
