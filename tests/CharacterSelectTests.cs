@@ -94,6 +94,18 @@ public class CharacterSelectTests : GameTest
     }
 
     [Fact]
+    public void ASendBeforeTheJoinConnectsLeavesTheJoinFreeToEnter()
+    {
+        CreateImp("Pip");
+        Run("call MainMenuManager.Init_MultiplayerServer", "frames 2", "call MainMenuManager.Set_HostMode 2", "call MainMenuManager.Set_MenuCondition 1",
+            "call CharacterSelectManager.Select_CharacterFile", "call MainMenuManager.Connect_ToServer", "frames 22", "call CharacterSelectManager.Send_CharacterFile");
+        Assert.True(Mirror.NetworkClient.isConnecting);
+        Assert.Equal("False", Get("CharacterSelectManager._isSendingCharacterFile"));
+        Run("frames 300");
+        Assert.Equal("Pip", Player._mainPlayer._nickname);
+    }
+
+    [Fact]
     public void ButtonsFollowTheSlotAndTheHeaderFollowsTheHostMode()
     {
         CreateImp("Pip");

@@ -272,5 +272,14 @@ public class HudTests : GameTest
 
         Run("call ToolTipManager.Disable_AllTooltips", "frames 2");
         Assert.Equal(0f, tip.alpha);
+
+        // after an item with two requirements, the sword's one leaves the second slot cleared.
+        var vest = Object.FindObjectsOfType<ItemListDataEntry>().OrderBy(e => e.GetInstanceID()).ToList().FindIndex(e => e._scriptableItem._itemName == "Leather Vest");
+        var strength = ((ScriptableEquipment)GameManager._current.LocateItem("Iron Sword"))._attributeRequirements[0];
+        ((ScriptableEquipment)GameManager._current.LocateItem("Leather Vest"))._attributeRequirements = new[] { strength, strength };
+        Run($"call ItemListDataEntry[{vest}].OnPointerEnter", "frames 2");
+        Assert.Equal("6 Strength \n", Tip("equipAttributeRequirement[1]"));
+        Run($"call ItemListDataEntry[{sword}].OnPointerEnter", "frames 2");
+        Assert.Equal("0", Tip("equipAttributeRequirement[1]"));
     }
 }

@@ -138,7 +138,9 @@ public class InventoryTests : GameTest
         Assert.Null(p.GetComponent<PlayerEquipment>()._equips[1]._scriptableEquip);
         Assert.Equal("Leather Vest", Find<ItemObject>(4)._itemStruct._itemName);
 
-        // currency: the typed amount, never more than held.
+        // currency: the typed amount in the quantity prompt, never more than held.
+        Run("call ItemMenuCell.PromptEnable_QuantityPrompt true");
+        Assert.Equal("True", Get("ItemMenuCell._itemCell_quantityDropPromptElement.isEnabled"));
         Run("call PlayerInventory.AddCurrency 50", "set ItemMenuCell._itemCell_quantityDropInputField 20", "call ItemMenuCell.PromptCmd_DropItemQuantity_InputField", "frames 40");
         Assert.Equal("30", Get("PlayerInventory._currentCurrency"));
         Assert.Equal(20, Find<ItemObject>(5)._currencyDropAmount);

@@ -146,6 +146,10 @@ public class MainMenuTests : GameTest
 
         Run("set MainMenuManager._serverNameInput Other", "set MainMenuManager._serverMotd1Input x", "call MainMenuManager.Set_MenuCondition 1", "call MainMenuManager.Set_MenuCondition 0");
         Assert.Equal("My Server hi", Get("MainMenuManager._serverNameInput") + " " + Get("MainMenuManager._serverMotd1Input"));
+
+        // an empty port or a word for the limit keeps the saved value and saves the rest.
+        Run("set MainMenuManager._serverPortInput", "set MainMenuManager._serverMaxConnectionsInput many", "set MainMenuManager._serverNameInput Other", "call MainMenuManager.Save_HostSettingsToProfile");
+        Assert.Equal("Other 7777 12", Get("AtlyssNetworkManager._serverName") + " " + Get("MainMenuManager._serverPortInput") + " " + Get("MainMenuManager._serverMaxConnectionsInput"));
     }
 
     [Fact]

@@ -103,8 +103,12 @@ public class SkillTests : GameTest
         Run("frames 60");
         ToOuterSanctum();
         Assert.Equal("Field", Get("Player._mainPlayer._playerZoneType"));
+        var cast = Player._mainPlayer.GetComponent<PlayerCasting>();
+        Run("press Alpha1", "frames 40", "call SkillListDataEntry[1].OnPointerDown Left", "frames 2"); // released off any slot
+        Assert.InRange(cast._skillCoolDowns[0], 1.5f, 2f);
         Drag(1, 3);
         Assert.Equal("null", Slot(3));
+        Assert.InRange(cast._skillCoolDowns[0], 1f, 1.5f); // the refused drag keeps the cooldown
         Run("call SkillsMenuCell.Clear_SkillLoadout");
         Assert.Equal("Cannot clear Skills Here", Prompt());
         Assert.Equal("Flame Bolt", Slot(0));

@@ -150,11 +150,22 @@ public class ProfileDataManager : MonoBehaviour
             return;
         }
 
-        IFormatter _formatter = new BinaryFormatter();
+        IFormatter _formatter = new BinaryFormatter { Binder = new ProfileDataBinder() };
         Stream _stream = new FileStream(_dataPath + string.Format("/characterProfile_{0}", _index), FileMode.Open, FileAccess.Read);
 
-        _characterFiles[_index] = (CharacterFile)_formatter.Deserialize(_stream);
-        _stream.Close();
+        try
+        {
+            _characterFiles[_index] = (CharacterFile)_formatter.Deserialize(_stream);
+        }
+        catch (SerializationException)
+        {
+            // A corrupt or refused file leaves its slot empty, as a missing one does.
+            _characterFiles[_index]._isEmptySlot = true;
+        }
+        finally
+        {
+            _stream.Close();
+        }
     }
 
     [ContextMenu("Delete Character Profile")]

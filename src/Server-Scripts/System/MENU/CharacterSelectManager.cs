@@ -377,14 +377,14 @@ public class CharacterSelectManager : MonoBehaviour
     {
         if (!NetworkClient.active || _isSendingCharacterFile) return;
 
-        StartCoroutine(Process_SendCharacterFile());
         _isSendingCharacterFile = true;
+        StartCoroutine(Process_SendCharacterFile());
     }
 
     IEnumerator Process_SendCharacterFile()
     {
         // If disconnected, do nothing.
-        if (!NetworkClient.isConnected) yield break;
+        if (!NetworkClient.isConnected) { _isSendingCharacterFile = false; yield break; }
         _loadCameraEffect = true;
         
         yield return new WaitForSeconds(1.60f);

@@ -139,8 +139,9 @@ public class MainMenuManager : MonoBehaviour
         {
             _serverName             = _serverNameInput.text,
             _serverPassword         = _serverPasswordInput.text,
-            _maxAllowedConnections  = int.Parse(_serverMaxConnectionsInput.text),
-            _serverPort             = int.Parse(_serverPortInput.text),
+            // an empty or non-numeric field keeps the current host setting
+            _maxAllowedConnections  = int.TryParse(_serverMaxConnectionsInput.text, out int _maxConnections) ? _maxConnections : ProfileDataManager._current._hostSettingsProfile._maxAllowedConnections,
+            _serverPort             = int.TryParse(_serverPortInput.text, out int _port) ? _port : ProfileDataManager._current._hostSettingsProfile._serverPort,
             _motd_1                 = _serverMotd1Input.text,
             _motd_2                 = _serverMotd2Input.text,
             _motd_3                 = _serverMotd3Input.text

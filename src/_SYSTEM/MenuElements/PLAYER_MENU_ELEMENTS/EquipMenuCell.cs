@@ -204,6 +204,10 @@ public class EquipMenuCell : TabMenuCell
                 }
             break;
 
+            case EquipListFilter.Cape:
+                _listData.gameObject.SetActive(iEntry._scriptableItem.GetType() == typeof(ScriptableCape));
+            break;
+
             case EquipListFilter.Ring:
                 if (iEntry._scriptableItem.GetType() == typeof(ScriptableWeapon))
                 {

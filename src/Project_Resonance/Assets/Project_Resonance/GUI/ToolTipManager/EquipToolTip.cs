@@ -91,6 +91,12 @@ public class EquipToolTip : TooltipElement
                     _equipAttributeRequirement[i].text = string.Format("{0} {1} \n", _scriptEquip._attributeRequirements[i]._requiredAttributePoints, _scriptEquip._attributeRequirements[i]._scriptAttribute._attributeName);
                 }
             }
+
+            //clear the slots past this item's requirements, as an item without any does
+            for (int o = _scriptEquip._attributeRequirements.Length; o < _equipAttributeRequirement.Length; o++)
+            {
+                _equipAttributeRequirement[o].text = "0";
+            }
         }
         else
         {

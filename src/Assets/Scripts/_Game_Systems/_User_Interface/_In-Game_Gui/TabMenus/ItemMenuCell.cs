@@ -326,7 +326,7 @@ public class ItemMenuCell : TabMenuCell
 
     public void PromptEnable_QuantityPrompt(bool _isTrue)
     {
-        _menuCellPromptElement.isEnabled = _isTrue;
+        _itemCell_quantityDropPromptElement.isEnabled = _isTrue;
     }
 
     public void PromptCmd_DropItemQuantity_InputField()

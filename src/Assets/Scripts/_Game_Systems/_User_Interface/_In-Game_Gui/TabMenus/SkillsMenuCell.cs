@@ -75,12 +75,6 @@ public class SkillsMenuCell : TabMenuCell
                 return;
             }
 
-            //Reset Cooldowns
-            for (int i = 0; i < _pCast._skillCoolDowns.Length; i++)
-            {
-                _pCast._skillCoolDowns[i] = 0f;
-            }
-
             if (_pCast._isCasting)
             {
                 ErrorPromptTextManager.current.Init_ErrorPrompt("Cannot Attune while Casting");
@@ -92,6 +86,15 @@ public class SkillsMenuCell : TabMenuCell
             //Send Adding Loadout
             if (ActionBarManager._current._isHighlightingSlot && !_bufferCommandRequest)
             {
+                //Reset Cooldowns, where the skill is assigned (a safe zone)
+                if (Player._mainPlayer._playerZoneType == ZoneType.Safe)
+                {
+                    for (int i = 0; i < _pCast._skillCoolDowns.Length; i++)
+                    {
+                        _pCast._skillCoolDowns[i] = 0f;
+                    }
+                }
+
                 SkillStruct _tempSkillStruct = new SkillStruct
                 {
                     _skillLibraryIndex = _skillStructDrag._skillLibraryIndex,
