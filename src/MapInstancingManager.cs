@@ -25,10 +25,14 @@ public class MapInstancingManager : MonoBehaviour
         Scene _targetScene = string.IsNullOrEmpty(_subScene) ? _oldScene : SceneManager.GetSceneByName(_subScene);
         if (!string.IsNullOrEmpty(_subScene) && !_targetScene.isLoaded)
         {
-            SceneManager.LoadScene(_subScene, LoadSceneMode.Additive);
-            _targetScene = SceneManager.GetSceneByName(_subScene);
-            _instancedScenes.Add(_targetScene.path);
-            NetworkServer.SpawnObjects();
+            // An additive load completes on a later frame: the peer is sent on once the scene is loaded.
+            SceneManager.LoadSceneAsync(_subScene, LoadSceneMode.Additive).completed += _load =>
+            {
+                _instancedScenes.Add(SceneManager.GetSceneByName(_subScene).path);
+                NetworkServer.SpawnObjects();
+                Init_SendPeer_ToScene(_conn, _scenePath, _subScene, _spawnTag);
+            };
+            return;
         }
 
         if (_playerObj.scene != _targetScene)
@@ -68,11 +72,7 @@ public class MapInstancingManager : MonoBehaviour
 
         _player.Network_currentGameCondition = GameCondition.In_Game;
 
-        if (_player.isLocalPlayer && _mapInstance)
-        {
-            InGameUI._current._setInstance = _mapInstance;
-            InGameUI._current.ZoneTitlePrompt(_mapInstance._mapName, _mapInstance._zoneType);
-        }
+        if (_mapInstance) _player.Target_SetZoneInstance(_mapInstance.gameObject.scene.path);
     }
 
     // Unloads a map scene this manager loaded once no player is left in it.

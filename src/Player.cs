@@ -272,4 +272,21 @@ public class Player : NetworkBehaviour
         NetworkIdentity _identity = GetComponent<NetworkIdentity>();
         _instanceManager.Init_SendPeer_ToScene(_identity.connectionToClient, gameObject.scene.path, _subScene, _spawnTag);
     }
+
+    // sets the zone instance and title of the map the server sent this peer to.
+    [TargetRpc]
+    public void Target_SetZoneInstance(string _scenePath)
+    {
+        if (!isLocalPlayer) return;
+
+        foreach (GameObject _root in UnityEngine.SceneManagement.SceneManager.GetSceneByPath(_scenePath).GetRootGameObjects())
+        {
+            MapInstance _mapInstance = _root.GetComponentInChildren<MapInstance>();
+            if (!_mapInstance) continue;
+
+            InGameUI._current._setInstance = _mapInstance;
+            InGameUI._current.ZoneTitlePrompt(_mapInstance._mapName, _mapInstance._zoneType);
+            break;
+        }
+    }
 }

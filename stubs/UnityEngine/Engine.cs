@@ -46,6 +46,7 @@ namespace UnityEngine
         {
             Time.Advance();
             Input.BeginFrame();
+            SceneManager.FinishLoads();
 
             var starts = _starts.ToArray();
             _starts.Clear();

@@ -224,9 +224,13 @@ namespace UnityEngine
     public sealed class WaitForEndOfFrame : YieldInstruction { }
     public class AsyncOperation : YieldInstruction
     {
-        public bool isDone => true;
-        public float progress => 1f;
+        internal bool _done = true;
+        Action<AsyncOperation> _completed;
+        public bool isDone => _done;
+        public float progress => _done ? 1f : 0f;
         public bool allowSceneActivation { get; set; } = true;
-        public event Action<AsyncOperation> completed { add => value?.Invoke(this); remove { } }
+        // a handler added once the operation is done runs at once, as in Unity
+        public event Action<AsyncOperation> completed { add { if (_done) value?.Invoke(this); else _completed += value; } remove => _completed -= value; }
+        internal void Complete() { _done = true; var c = _completed; _completed = null; c?.Invoke(this); }
     }
 }

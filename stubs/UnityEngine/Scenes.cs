@@ -35,6 +35,7 @@ namespace UnityEngine.SceneManagement
     {
         static readonly List<SceneData> _loaded = new List<SceneData>();
         static readonly Dictionary<string, Action> _builders = new Dictionary<string, Action>();
+        static readonly List<(SceneData scene, Action builder, AsyncOperation op)> _pending = new List<(SceneData, Action, AsyncOperation)>();
         static SceneData _active, _ddol, _building;
 
         internal static SceneData Target => _building ?? Active;
@@ -48,7 +49,7 @@ namespace UnityEngine.SceneManagement
         }
         internal static void Reset()
         {
-            _loaded.Clear(); _builders.Clear(); _ddol = null; _building = null;
+            _loaded.Clear(); _builders.Clear(); _pending.Clear(); _ddol = null; _building = null;
             _active = New("Boot");
         }
         static SceneData New(string name)
@@ -69,21 +70,48 @@ namespace UnityEngine.SceneManagement
         public static void RegisterBuilder(string sceneName, Action builder) => _builders[sceneName] = builder;
 
         public static void LoadScene(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, mode);
-        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) =>
-            Load(sceneName, mode) ? new AsyncOperation() : null;
+        public static AsyncOperation LoadSceneAsync(string sceneName, LoadSceneMode mode = LoadSceneMode.Single) => Load(sceneName, mode);
 
-        static bool Load(string sceneName, LoadSceneMode mode)
+        // a single load builds at once; an additive one, as in Unity, at the start of the next frame (listed meanwhile, not loaded)
+        static AsyncOperation Load(string sceneName, LoadSceneMode mode)
         {
             string name = sceneName.Contains('/') ? Path.GetFileNameWithoutExtension(sceneName) : sceneName;
             if (!_builders.TryGetValue(name, out var builder))
             {
                 Debug.LogError($"Scene '{sceneName}' couldn't be loaded because it has not been added to the build settings or the AssetBundle has not been loaded.");
-                return false;
+                return null;
             }
             var old = mode == LoadSceneMode.Single ? _loaded.ToArray() : Array.Empty<SceneData>();
             var scene = New(name);
-            if (mode == LoadSceneMode.Single) _active = scene;
+            var op = new AsyncOperation();
+            if (mode == LoadSceneMode.Additive)
+            {
+                scene.loaded = false;
+                op._done = false;
+                _pending.Add((scene, builder, op));
+                return op;
+            }
+            _active = scene;
             foreach (var d in old) Unload(d);
+            Build(scene, builder);
+            return op;
+        }
+
+        internal static void FinishLoads()
+        {
+            var pending = _pending.ToArray();
+            _pending.Clear();
+            foreach (var (scene, builder, op) in pending)
+            {
+                if (!_loaded.Contains(scene)) continue;
+                scene.loaded = true;
+                Build(scene, builder);
+                try { op.Complete(); } catch (Exception e) { Debug.LogException(e); }
+            }
+        }
+
+        static void Build(SceneData scene, Action builder)
+        {
             var outer = _building;
             _building = scene;
             Engine._loading++;
@@ -94,7 +122,6 @@ namespace UnityEngine.SceneManagement
                 _building = outer;
                 if (Engine._loading == 0) Engine.WakeDeferred();
             }
-            return true;
         }
 
         public static AsyncOperation UnloadSceneAsync(string sceneName) => UnloadSceneAsync(GetSceneByName(sceneName));
