@@ -9,8 +9,10 @@ public class ItemObject : NetworkBehaviour, IInteractable
     [SyncVar] public NetworkIdentity _taggedID = null;
     public NetworkIdentity Network_taggedID { get => _taggedID; [param: In] set => GeneratedSyncVarSetter(value, ref _taggedID, 1UL, null); }
 
-    public ItemStruct _itemStruct;
-    public int _currencyDropAmount = 0;
+    [SyncVar] public ItemStruct _itemStruct;
+    [SyncVar] public int _currencyDropAmount = 0;
+    public ItemStruct Network_itemStruct { get => _itemStruct; [param: In] set => GeneratedSyncVarSetter(value, ref _itemStruct, 2UL, null); }
+    public int Network_currencyDropAmount { get => _currencyDropAmount; [param: In] set => GeneratedSyncVarSetter(value, ref _currencyDropAmount, 4UL, null); }
     public ScriptableItem _foundItem = null;
 
     [Header("Pickup Conditions")]
@@ -34,8 +36,8 @@ public class ItemObject : NetworkBehaviour, IInteractable
     {
         GameObject _obj = Instantiate(AtlyssNetworkManager._current._networkObjectLibrary._itemObject, _position, Quaternion.identity);
         ItemObject _itemObj = _obj.GetComponent<ItemObject>();
-        _itemObj._itemStruct = _itemStruct;
-        _itemObj._currencyDropAmount = _currencyDropAmount;
+        _itemObj.Network_itemStruct = _itemStruct;
+        _itemObj.Network_currencyDropAmount = _currencyDropAmount;
         _itemObj.Network_taggedID = _taggedID;
         SceneManager.MoveGameObjectToScene(_obj, _scene);
         NetworkServer.Spawn(_obj);
