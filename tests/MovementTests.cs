@@ -176,6 +176,19 @@ public class MovementTests : GameTest
     }
 
     [Fact]
+    public void LoadingIntoWaterThenWalkingOutLeavesTheAnimationSpeed()
+    {
+        CreateCharacter("Pip");
+        Run("call CharacterSelectManager.Select_CharacterFile", "frames 112");
+        Place(-20f, 0f);
+        Run("frames 120");
+        Assert.Equal(GameCondition.In_Game, Player._mainPlayer._currentGameCondition);
+        Assert.True(Player._mainPlayer.GetComponentInChildren<PlayerWater>()._isInWater);
+        Run("hold D 60");
+        Assert.Equal(0f, Player._mainPlayer.GetComponent<PlayerVisual>()._movementAnimSpeedMod, 3);
+    }
+
+    [Fact]
     public void GroundShadowSitsOnTheGroundAndHidesInOtherScenes()
     {
         EnterWithoutCreeps();

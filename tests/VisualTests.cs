@@ -44,8 +44,9 @@ public class VisualTests : GameTest
         var adjust = CameraFunction._current.positionAdjust;
         Assert.Equal(new Vector3(0f, v._playerRaceModel._headBoneTransform.position.y - v.transform.position.y + 2.5f + 0.45f, 0f), adjust);
 
-        // a peer whose race tag has not arrived yet waits for it without a model, and does not move the camera
+        // a peer whose race tag has not arrived yet (null) waits for it without a model, and does not move the camera
         var peer = Object.Instantiate(NetworkManager.singleton.playerPrefab).GetComponent<PlayerVisual>();
+        peer._playerAppearanceStruct._setRaceTag = null;
         NetworkServer.AddPlayerForConnection(new NetworkConnectionToClient(9, "peer"), peer.gameObject);
         Run("frames 60");
         Assert.Null(peer._raceModelObject);

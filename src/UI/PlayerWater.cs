@@ -78,6 +78,7 @@ public class PlayerWater : MonoBehaviour
 		_pVisual._waterExitEffect.Stop();
 		_pVisual._movementAnimSpeedMod -= 0.55f;
 		_pSound._aSrcGeneral.PlayOneShot(_pSound._waterEnter, 0.45f);
+		_isInWater = true;
 	}
 
 	private void OnTriggerStay(Collider other)
@@ -93,6 +94,7 @@ public class PlayerWater : MonoBehaviour
         {
 			_pMove._currentRevUpSpeed = -3.5f;
 		}
+		if (!_isInWater) _pVisual._movementAnimSpeedMod -= 0.55f; // in the water since the load buffer, so not entered
 		_isInWater = true;
 	}
 

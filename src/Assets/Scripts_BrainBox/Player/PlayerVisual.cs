@@ -81,7 +81,7 @@ public class PlayerVisual : NetworkBehaviour
     IEnumerator Locate_RaceTag()
     {
         // Wait until we recieve a race tag
-        do { yield return null; } while (_playerAppearanceStruct._setRaceTag == string.Empty);
+        do { yield return null; } while (string.IsNullOrEmpty(_playerAppearanceStruct._setRaceTag));
 
         // Check if we already have a player race model
         if (_raceModelObject)
@@ -127,6 +127,10 @@ public class PlayerVisual : NetworkBehaviour
         }
 
         yield return new WaitForSeconds(0.45f);
+
+        // No race model without a known race
+        if (!_playerRaceModel)
+            yield break;
 
         if(isLocalPlayer)
         {
@@ -214,8 +218,12 @@ public class PlayerVisual : NetworkBehaviour
 
     private void Handle_PeerCullDisplay()
     {
-        // Safeguard in case local player is destroyed at anytime
-        if (!Player._mainPlayer)
+        // Safeguard until our race model is loaded
+        if (!_playerRaceModel)
+            return;
+
+        // Safeguard in case local player is destroyed at anytime (a culled peer is still shown below)
+        if (!Player._mainPlayer && _raceModelRotater.gameObject.layer == LayerMask.NameToLayer("Default"))
             return;
 
         if (GetComponent<Player>()._currentGameCondition != GameCondition.In_Game)
@@ -250,6 +258,10 @@ public class PlayerVisual : NetworkBehaviour
     [ContextMenu("Apply_Display(Debug)")]
     public void Apply_NetworkedCharacterDisplay()
     {
+        // Safeguard
+        if (!_playerRaceModel)
+            return;
+
         _playerRaceModel._SetTextureIndex = _playerAppearanceStruct._textureID;
         _playerRaceModel._displayBoobs = _playerAppearanceStruct._displayBoobs;
         _playerRaceModel._headBoneTransform.localScale = new Vector3(_playerAppearanceStruct._headWidth, 1, 1);
