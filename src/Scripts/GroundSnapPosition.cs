@@ -62,7 +62,8 @@ public class GroundSnapPosition : MonoBehaviour
             {
                 if (_useLocalPosition)
                 {
-                    _transformObject.localPosition = _hitInfo.point + _snapPositionAdjust;
+                    _transformObject.position = _hitInfo.point;
+                    _transformObject.localPosition += _snapPositionAdjust;
                 }
                 else
                 {

@@ -509,17 +509,19 @@ public class PlayerMove : NetworkBehaviour
                 }
             }
 
+            bool _lockDirection = lockDirectionToggle; // forced on below for this frame only, leaving the toggle as the key set it
+
             if (_pCombat._currentSheathCondition == WeaponSheathCondition.Unsheathed)
-                lockDirectionToggle = true;
+                _lockDirection = true;
 
             if (GetComponent<PlayerCasting>()._currentCastSkill && GetComponent<PlayerCasting>()._currentCastSkill._strafeDirection)
-                lockDirectionToggle = true;
+                _lockDirection = true;
 
             if (_castStrafeLock)
-                lockDirectionToggle = true;
+                _lockDirection = true;
 
             //Camera Direction Strafe
-            if (lockDirectionToggle)
+            if (_lockDirection)
             {
                 transform.rotation = Quaternion.Lerp(transform.rotation, Quaternion.Euler(0f, CameraFunction._current._RotY, 0f), 36.5f * Time.deltaTime);
             }

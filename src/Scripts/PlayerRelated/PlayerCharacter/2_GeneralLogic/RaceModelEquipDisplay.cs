@@ -452,7 +452,8 @@ public class RaceModelEquipDisplay : MonoBehaviour
             // Upper leg textures if no chestpiece overrides upper leg display
             for (int i = 0; i < _robeSkirtObjects.Length; i++)
             {
-                if (i < (_robeSkirtObjects.Length - 1) || _robeSkirtObjects[i].gameObject.activeInHierarchy) continue;
+                if (_robeSkirtObjects[i].gameObject.activeInHierarchy) break;
+                if (i < (_robeSkirtObjects.Length - 1)) continue;
 
                 armorBodyMaterials[_sPR._upperLegMaterialIndex].mainTexture = _scriptArmor._armorTexture;
                 armorBodyMaterials[_sPR._upperLegMaterialIndex].SetFloat(_HUE, hue);
@@ -585,7 +586,8 @@ public class RaceModelEquipDisplay : MonoBehaviour
 
         for (int i = 0; i < _robeSkirtObjects.Length; i++)
         {
-            if (i < (_robeSkirtObjects.Length - 1) || _robeSkirtObjects[i].gameObject.activeInHierarchy) continue;
+            if (_robeSkirtObjects[i].gameObject.activeInHierarchy) break;
+            if (i < (_robeSkirtObjects.Length - 1)) continue;
 
             armorBodyMaterials[_sPR._upperLegMaterialIndex].mainTexture = _clearTexture;
             break;
@@ -625,7 +627,7 @@ public class RaceModelEquipDisplay : MonoBehaviour
             _hipWeaponRenderContainer.position = _hipWeaponPos_medium.position;
         }
 
-        if (_pRM._bottomWeight > 90)
+        if (_pRM._bottomWeight >= 90)
         {
             _hipWeaponRenderContainer.position = _hipWeaponPos_fat.position;
         }
