@@ -662,12 +662,12 @@ public class PlayerInteract : NetworkBehaviour
         if (_foundItemObj._foundItem)
         {
             // Item state determinants...
-            bool _lootVariant_0 = _foundItemObj._foundItem._isEquipmentItem == false && _foundItemObj._foundItem._isConsumableItem == false;
-            bool _lootVariant_1 = _foundItemObj._foundItem._isEquipmentItem;
-            bool _lootVariant_2 = _foundItemObj._foundItem._isConsumableItem;
+            bool _isTradeItem = _foundItemObj._foundItem._isEquipmentItem == false && _foundItemObj._foundItem._isConsumableItem == false;
+            bool _isEquipmentItem = _foundItemObj._foundItem._isEquipmentItem;
+            bool _isConsumableItem = _foundItemObj._foundItem._isConsumableItem;
 
             // Given item is trade item...
-            if (_lootVariant_0)
+            if (_isTradeItem)
             {
                 // Given user doesn't have inventory space for this item...
                 if (_pInventory._usedTradeItemSlots >= _pInventory._maxInventoryStruct._maxTradeItemSlots)
@@ -681,7 +681,7 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             // Given item is consumable item...
-            if (_lootVariant_2)
+            if (_isConsumableItem)
             {
                 // Given user doesn't have inventory space for this item...
                 if (_pInventory._usedConsumableItemSlots >= _pInventory._maxInventoryStruct._maxConsumableItemSlots)
@@ -695,7 +695,7 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             // Given item is equipment item...
-            if (_lootVariant_1)
+            if (_isEquipmentItem)
             {
                 // Given user doesn't have inventory space for this item...
                 if (_pInventory._usedEquipmentSlots >= _pInventory._maxInventoryStruct._maxEquipmentSlots)
