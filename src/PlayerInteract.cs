@@ -257,16 +257,16 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             // Create emtpy array for new collider...
-            Collider[] raycastHit = new Collider[1];
+            Collider[] foundColliders = new Collider[1];
 
             // Scan for closest object...
-            gameObject.scene.GetPhysicsScene().OverlapSphere(transform.position, 2.35f, raycastHit, LayerMask.GetMask("Interactable"), QueryTriggerInteraction.Ignore);
+            gameObject.scene.GetPhysicsScene().OverlapSphere(transform.position, 2.35f, foundColliders, LayerMask.GetMask("Interactable"), QueryTriggerInteraction.Ignore);
 
             // Check if found any...
-            for (int i = 0; i < raycastHit.Length; i++)
+            for (int i = 0; i < foundColliders.Length; i++)
             {
                 // If the collider found is empty/doesn't exist, skip & disable custom reticle prefab...
-                if (raycastHit[i] == null)
+                if (foundColliders[i] == null)
                 {
                     // Hide UI...
                     InGameUI._current.ContextPrompt(false, string.Empty);
@@ -290,7 +290,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* ItemObject... */
 
                     // If found target has an ItemObject tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out ItemObject foundItemObj))
+                    if (foundColliders[i].gameObject.TryGetComponent(out ItemObject foundItemObj))
                     {
                         // If found object is null...
                         if (!foundItemObj)
@@ -316,7 +316,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* Portals... */
 
                     // If found target has a Portal tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out Portal foundPortal))
+                    if (foundColliders[i].gameObject.TryGetComponent(out Portal foundPortal))
                     {
                         // If player is currently in jump state...
                         if (_pMove._currentMovementAction == MovementAction.Jumping)
@@ -342,7 +342,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* World Portals... */
 
                     // If found target has a WorldPortal tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out WorldPortal foundWorldPortal))
+                    if (foundColliders[i].gameObject.TryGetComponent(out WorldPortal foundWorldPortal))
                     {
                         // If player is currently in jump state...
                         if (_pMove._currentMovementAction == MovementAction.Jumping)
@@ -361,7 +361,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* Game Triggers... */
 
                     // If found target has an InteractTrigger tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out InteractTrigger foundTrigger))
+                    if (foundColliders[i].gameObject.TryGetComponent(out InteractTrigger foundTrigger))
                     {
                         // If trigger can't be activated by interaction tag...
                         if (!foundTrigger._requireInteractionKey)
