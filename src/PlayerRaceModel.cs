@@ -297,10 +297,10 @@ public class PlayerRaceModel : MonoBehaviour
             _currentMouthConditionBuffer += Time.deltaTime;
 
         if (!_eyeConditionIsInfinite)
-            if (_currentEyeConditionBuffer >= _eyeConditionBuffer && _currentEyeCondition != 0)
+            if (_currentEyeConditionBuffer >= _eyeConditionBuffer && _currentEyeCondition != EyeCondition.Center)
                 _currentEyeCondition = EyeCondition.Center;
         if (!_mouthConditionIsInfinite)
-            if (_currentMouthConditionBuffer >= _mouthConditionBuffer && _currentMouthCondition != 0)
+            if (_currentMouthConditionBuffer >= _mouthConditionBuffer && _currentMouthCondition != MouthCondition.Closed)
                 _currentMouthCondition = MouthCondition.Closed;
     }
     private void ResetRestBlink()
