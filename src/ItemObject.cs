@@ -34,13 +34,13 @@ public class ItemObject : NetworkBehaviour, IInteractable
 
     public static ItemObject Server_DropItemObject(ItemStruct _itemStruct, int _currencyDropAmount, Vector3 _position, Scene _scene, NetworkIdentity _taggedID)
     {
-        GameObject _obj = Instantiate(AtlyssNetworkManager._current._networkObjectLibrary._itemObject, _position, Quaternion.identity);
-        ItemObject _itemObj = _obj.GetComponent<ItemObject>();
+        GameObject _droppedObj = Instantiate(AtlyssNetworkManager._current._networkObjectLibrary._itemObject, _position, Quaternion.identity);
+        ItemObject _itemObj = _droppedObj.GetComponent<ItemObject>();
         _itemObj.Network_itemStruct = _itemStruct;
         _itemObj.Network_currencyDropAmount = _currencyDropAmount;
         _itemObj.Network_taggedID = _taggedID;
-        SceneManager.MoveGameObjectToScene(_obj, _scene);
-        NetworkServer.Spawn(_obj);
+        SceneManager.MoveGameObjectToScene(_droppedObj, _scene);
+        NetworkServer.Spawn(_droppedObj);
         return _itemObj;
     }
 }
