@@ -257,16 +257,16 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             // Create emtpy array for new collider...
-            Collider[] raycastHit = new Collider[1];
+            Collider[] foundColliders = new Collider[1];
 
             // Scan for closest object...
-            gameObject.scene.GetPhysicsScene().OverlapSphere(transform.position, 2.35f, raycastHit, LayerMask.GetMask("Interactable"), QueryTriggerInteraction.Ignore);
+            gameObject.scene.GetPhysicsScene().OverlapSphere(transform.position, 2.35f, foundColliders, LayerMask.GetMask("Interactable"), QueryTriggerInteraction.Ignore);
 
             // Check if found any...
-            for (int i = 0; i < raycastHit.Length; i++)
+            for (int i = 0; i < foundColliders.Length; i++)
             {
                 // If the collider found is empty/doesn't exist, skip & disable custom reticle prefab...
-                if (raycastHit[i] == null)
+                if (foundColliders[i] == null)
                 {
                     // Hide UI...
                     InGameUI._current.ContextPrompt(false, string.Empty);
@@ -290,7 +290,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* ItemObject... */
 
                     // If found target has an ItemObject tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out ItemObject foundItemObj))
+                    if (foundColliders[i].gameObject.TryGetComponent(out ItemObject foundItemObj))
                     {
                         // If found object is null...
                         if (!foundItemObj)
@@ -316,7 +316,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* Portals... */
 
                     // If found target has a Portal tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out Portal foundPortal))
+                    if (foundColliders[i].gameObject.TryGetComponent(out Portal foundPortal))
                     {
                         // If player is currently in jump state...
                         if (_pMove._currentMovementAction == MovementAction.Jumping)
@@ -342,7 +342,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* World Portals... */
 
                     // If found target has a WorldPortal tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out WorldPortal foundWorldPortal))
+                    if (foundColliders[i].gameObject.TryGetComponent(out WorldPortal foundWorldPortal))
                     {
                         // If player is currently in jump state...
                         if (_pMove._currentMovementAction == MovementAction.Jumping)
@@ -361,7 +361,7 @@ public class PlayerInteract : NetworkBehaviour
                     /* Game Triggers... */
 
                     // If found target has an InteractTrigger tag...
-                    if (raycastHit[i].gameObject.TryGetComponent(out InteractTrigger foundTrigger))
+                    if (foundColliders[i].gameObject.TryGetComponent(out InteractTrigger foundTrigger))
                     {
                         // If trigger can't be activated by interaction tag...
                         if (!foundTrigger._requireInteractionKey)
@@ -662,12 +662,12 @@ public class PlayerInteract : NetworkBehaviour
         if (_foundItemObj._foundItem)
         {
             // Item state determinants...
-            bool _lootVariant_0 = _foundItemObj._foundItem._isEquipmentItem == false && _foundItemObj._foundItem._isConsumableItem == false;
-            bool _lootVariant_1 = _foundItemObj._foundItem._isEquipmentItem;
-            bool _lootVariant_2 = _foundItemObj._foundItem._isConsumableItem;
+            bool _isTradeItem = _foundItemObj._foundItem._isEquipmentItem == false && _foundItemObj._foundItem._isConsumableItem == false;
+            bool _isEquipmentItem = _foundItemObj._foundItem._isEquipmentItem;
+            bool _isConsumableItem = _foundItemObj._foundItem._isConsumableItem;
 
             // Given item is trade item...
-            if (_lootVariant_0)
+            if (_isTradeItem)
             {
                 // Given user doesn't have inventory space for this item...
                 if (_pInventory._usedTradeItemSlots >= _pInventory._maxInventoryStruct._maxTradeItemSlots)
@@ -681,7 +681,7 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             // Given item is consumable item...
-            if (_lootVariant_2)
+            if (_isConsumableItem)
             {
                 // Given user doesn't have inventory space for this item...
                 if (_pInventory._usedConsumableItemSlots >= _pInventory._maxInventoryStruct._maxConsumableItemSlots)
@@ -695,7 +695,7 @@ public class PlayerInteract : NetworkBehaviour
             }
 
             // Given item is equipment item...
-            if (_lootVariant_1)
+            if (_isEquipmentItem)
             {
                 // Given user doesn't have inventory space for this item...
                 if (_pInventory._usedEquipmentSlots >= _pInventory._maxInventoryStruct._maxEquipmentSlots)
