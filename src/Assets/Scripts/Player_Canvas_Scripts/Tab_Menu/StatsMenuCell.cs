@@ -204,13 +204,13 @@ public class StatsMenuCell : TabMenuCell
         if (!Player._mainPlayer) return;
 
         PlayerStats pStats = Player._mainPlayer.GetComponent<PlayerStats>();
-        int[] _attributeIDs = new int[_listDataEntries.Count];
+        int[] _attributeValues = new int[_listDataEntries.Count];
         int[] _attributePoints = new int[_listDataEntries.Count];
 
         for (int i = 0; i < _listDataEntries.Count; i++)
         {
             AttributeListDataEntry atbEntries = (AttributeListDataEntry)_listDataEntries[i];
-            _attributeIDs[i] = atbEntries._heldAttributeValue;
+            _attributeValues[i] = atbEntries._heldAttributeValue;
             _attributePoints[i] = atbEntries._pointsPutIn;
 
             if (atbEntries._heldAttributeValue > pStats._playerAttributes[atbEntries._dataID]._attributeValue)
@@ -221,7 +221,7 @@ public class StatsMenuCell : TabMenuCell
             atbEntries._isApplyingAttributePoints = false;
         }
 
-        pStats.Cmd_ApplyAttributePoints(_attributeIDs, _attributePoints);
+        pStats.Cmd_ApplyAttributePoints(_attributeValues, _attributePoints);
 
         _globalApplyingAttributePoints = false;
     }
