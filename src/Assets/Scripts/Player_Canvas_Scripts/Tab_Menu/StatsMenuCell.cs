@@ -236,7 +236,7 @@ public class StatsMenuCell : TabMenuCell
         _newListData.transform.position = Vector3.zero;
 
         AttributeListDataEntry _attributeListEntry = _newListData.GetComponent<AttributeListDataEntry>();
-        _attributeListEntry._dataID = (int)_attributeStruct._attributeID;
+        _attributeListEntry._dataID = _attributeStruct._attributeID;
         _listDataEntries.Add(_attributeListEntry);
     }
 
