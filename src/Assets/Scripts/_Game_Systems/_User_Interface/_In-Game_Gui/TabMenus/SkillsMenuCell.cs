@@ -141,18 +141,18 @@ public class SkillsMenuCell : TabMenuCell
         PlayerCasting _pCast = Player._mainPlayer.GetComponent<PlayerCasting>();
 
         //Send Command to De-Equip Skills
-        bool _hasNoSkillToClear = false;
+        bool _hasSkillToClear = false;
 
         for (int i = 0; i < _pCast._playerSkillStructs.Count; i++)
         {
             if (_pCast._playerSkillStructs[i]._isAppliedToLoadout)
             {
-                _hasNoSkillToClear = true;
+                _hasSkillToClear = true;
                 break;
             }
         }
 
-        if (_hasNoSkillToClear)
+        if (_hasSkillToClear)
         {
             _pCast.Cmd_ClearSkillLoadout();
         }
