@@ -173,9 +173,9 @@ public class SkillsMenuCell : TabMenuCell
         _listDataGO.transform.localScale = Vector3.one;
         _listDataGO.transform.position = Vector3.zero;
         //Cache
-        SkillListDataEntry _getExamineData = _listDataGO.GetComponent<SkillListDataEntry>();
-        _getExamineData._scriptSkill = _scriptSkill;
-        _getExamineData._skillStruct = _skillStruct;
-        _listDataEntries.Add(_getExamineData);
+        SkillListDataEntry _skillListEntry = _listDataGO.GetComponent<SkillListDataEntry>();
+        _skillListEntry._scriptSkill = _scriptSkill;
+        _skillListEntry._skillStruct = _skillStruct;
+        _listDataEntries.Add(_skillListEntry);
     }
 }
