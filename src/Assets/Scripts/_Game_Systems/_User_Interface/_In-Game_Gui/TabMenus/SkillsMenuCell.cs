@@ -141,18 +141,18 @@ public class SkillsMenuCell : TabMenuCell
         PlayerCasting _pCast = Player._mainPlayer.GetComponent<PlayerCasting>();
 
         //Send Command to De-Equip Skills
-        bool _hasNoSkillToClear = false;
+        bool _hasSkillToClear = false;
 
         for (int i = 0; i < _pCast._playerSkillStructs.Count; i++)
         {
             if (_pCast._playerSkillStructs[i]._isAppliedToLoadout)
             {
-                _hasNoSkillToClear = true;
+                _hasSkillToClear = true;
                 break;
             }
         }
 
-        if (_hasNoSkillToClear)
+        if (_hasSkillToClear)
         {
             _pCast.Cmd_ClearSkillLoadout();
         }
@@ -173,9 +173,9 @@ public class SkillsMenuCell : TabMenuCell
         _listDataGO.transform.localScale = Vector3.one;
         _listDataGO.transform.position = Vector3.zero;
         //Cache
-        SkillListDataEntry _getExamineData = _listDataGO.GetComponent<SkillListDataEntry>();
-        _getExamineData._scriptSkill = _scriptSkill;
-        _getExamineData._skillStruct = _skillStruct;
-        _listDataEntries.Add(_getExamineData);
+        SkillListDataEntry _skillListEntry = _listDataGO.GetComponent<SkillListDataEntry>();
+        _skillListEntry._scriptSkill = _scriptSkill;
+        _skillListEntry._skillStruct = _skillStruct;
+        _listDataEntries.Add(_skillListEntry);
     }
 }
