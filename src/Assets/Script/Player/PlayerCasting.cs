@@ -583,8 +583,8 @@ public partial class PlayerCasting : NetworkBehaviour
 
         InputControlManager _ICM = InputControlManager.current;
 
-        bool _m01    = Input.GetKeyDown(_ICM.attack) || Input.GetKeyDown(_ICM.dash) || Input.GetKeyDown(_ICM.interact) || Input.GetKeyDown(KeyCode.Mouse1);
-        bool _hasHit = _m01 && !_player._inUI;
+        bool _interruptKeyDown = Input.GetKeyDown(_ICM.attack) || Input.GetKeyDown(_ICM.dash) || Input.GetKeyDown(_ICM.interact) || Input.GetKeyDown(KeyCode.Mouse1);
+        bool _hasHit = _interruptKeyDown && !_player._inUI;
 
         //<Currently only Register Mouse Input as Interrupt>
         if (_ICM.axisType == AnalogAxisType.Axis_Mouse & _hasHit == true)
@@ -659,17 +659,17 @@ public partial class PlayerCasting : NetworkBehaviour
     {
         if (isServer == true) { return; }
 
-        ScriptableSkill _t  = GameManager._current.LocateSkill(_skillName);
-        if (_t == null)
+        ScriptableSkill _skill  = GameManager._current.LocateSkill(_skillName);
+        if (_skill == null)
         {
             return;
         }
 
-        _t.Init_SkillBehavior(_pStatus, _rankValue);
+        _skill.Init_SkillBehavior(_pStatus, _rankValue);
         _playerCastEffect.Play_CastEffect();
 
-        if (_t == _recallSkill) _recallCurrentCooldown = _t._skillRanks[_rankValue]._coolDown;
-        else _skillCoolDowns[_cooldownIndex] = _t._skillRanks[_rankValue]._coolDown;
+        if (_skill == _recallSkill) _recallCurrentCooldown = _skill._skillRanks[_rankValue]._coolDown;
+        else _skillCoolDowns[_cooldownIndex] = _skill._skillRanks[_rankValue]._coolDown;
 
         Reset_CastConditions();
     }
