@@ -660,21 +660,21 @@ public class RaceModelEquipDisplay : MonoBehaviour
 
             if (GetComponentInParent<PlayerCombat>())
             {
-                PlayerCombat player = GetComponentInParent<PlayerCombat>();
+                PlayerCombat playerCombat = GetComponentInParent<PlayerCombat>();
                 
-                if (player._currentSheathCondition == WeaponSheathCondition.Unsheathed)
+                if (playerCombat._currentSheathCondition == WeaponSheathCondition.Unsheathed)
                 {
                     Apply_RightHandWeaponUnsheathedDisplay();
                 }
-                if (player._currentSheathCondition == WeaponSheathCondition.Sheathed)
+                if (playerCombat._currentSheathCondition == WeaponSheathCondition.Sheathed)
                 {
                     Apply_SheathedWeaponDisplay();
                 }
             }
             else if (Player._mainPlayer)
             {
-                PlayerCombat player = Player._mainPlayer.GetComponent<PlayerCombat>();
-                switch (player._currentSheathCondition)
+                PlayerCombat playerCombat = Player._mainPlayer.GetComponent<PlayerCombat>();
+                switch (playerCombat._currentSheathCondition)
                 {
                     case WeaponSheathCondition.Unsheathed:
                         Apply_RightHandWeaponUnsheathedDisplay();
@@ -758,15 +758,15 @@ public class RaceModelEquipDisplay : MonoBehaviour
     {
         if (GetComponentInParent<PlayerCombat>())
         {
-            PlayerCombat player = GetComponentInParent<PlayerCombat>();
+            PlayerCombat playerCombat = GetComponentInParent<PlayerCombat>();
 
-            if (player._equippedWeapon && player._currentScriptableWeaponType)
+            if (playerCombat._equippedWeapon && playerCombat._currentScriptableWeaponType)
             {
-                if (player._currentSheathCondition == WeaponSheathCondition.Sheathed)
+                if (playerCombat._currentSheathCondition == WeaponSheathCondition.Sheathed)
                 {
-                    if (!player._currentScriptableWeaponType._heldOnHip) {
+                    if (!playerCombat._currentScriptableWeaponType._heldOnHip) {
                         for (int i = 0; i < _backWeaponRenders.Length; i++)
-                            if (i != player._currentScriptableWeaponType._backWeaponIndex)
+                            if (i != playerCombat._currentScriptableWeaponType._backWeaponIndex)
                                 _backWeaponRenders[i].gameObject.SetActive(false);
                     } else
                     {
@@ -774,13 +774,13 @@ public class RaceModelEquipDisplay : MonoBehaviour
                             _backWeaponRenders[i].gameObject.SetActive(false);
                     }
 
-                    if (!player._currentScriptableWeaponType._heldOnHip) {
+                    if (!playerCombat._currentScriptableWeaponType._heldOnHip) {
                         for (int i = 0; i < _hipWeaponRenders.Length; i++)
                             _hipWeaponRenders[i].gameObject.SetActive(false);
                     } else
                     {
                         for (int i = 0; i < _hipWeaponRenders.Length; i++)
-                            if (i != player._currentScriptableWeaponType._hipWeaponIndex)
+                            if (i != playerCombat._currentScriptableWeaponType._hipWeaponIndex)
                                 _hipWeaponRenders[i].gameObject.SetActive(false);
                     }
 
@@ -791,12 +791,12 @@ public class RaceModelEquipDisplay : MonoBehaviour
                         _leftHandWeaponRenders[i].gameObject.SetActive(false);
                 }
 
-                if (player._currentSheathCondition == WeaponSheathCondition.Unsheathed)
+                if (playerCombat._currentSheathCondition == WeaponSheathCondition.Unsheathed)
                 {
-                    if (player._currentScriptableWeaponType._rightHandWeapon)
+                    if (playerCombat._currentScriptableWeaponType._rightHandWeapon)
                     {
                         for (int i = 0; i < _rightHandWeaponRenders.Length; i++)
-                            if (i != player._currentScriptableWeaponType._rightHandWeaponindex)
+                            if (i != playerCombat._currentScriptableWeaponType._rightHandWeaponindex)
                                 _rightHandWeaponRenders[i].gameObject.SetActive(false);
 
                         for (int i = 0; i < _leftHandWeaponRenders.Length; i++)
@@ -805,7 +805,7 @@ public class RaceModelEquipDisplay : MonoBehaviour
                     else
                     {
                         for (int i = 0; i < _leftHandWeaponRenders.Length; i++)
-                            if (i != player._currentScriptableWeaponType._leftHandWeaponIndex)
+                            if (i != playerCombat._currentScriptableWeaponType._leftHandWeaponIndex)
                                 _leftHandWeaponRenders[i].gameObject.SetActive(false);
 
                         for (int i = 0; i < _rightHandWeaponRenders.Length; i++)
