@@ -306,8 +306,7 @@ public partial class PlayerCasting : NetworkBehaviour
     {
         if (NetworkClient.active == false) { return; }
 
-        bool        _initCastCondition = Check_ConditionToCast();
-        if (_initCastCondition == false) { return; }
+        if (Check_ConditionToCast() == false) { return; }
 
 
         if (_skillLoadoutSlots[_index]._scriptSkill == null)
@@ -346,8 +345,7 @@ public partial class PlayerCasting : NetworkBehaviour
     {
         if (NetworkClient.active == false) { return; }
 
-        bool _initCastCondition = Check_ConditionToCast();
-        if (_initCastCondition == false) { return; }
+        if (Check_ConditionToCast() == false) { return; }
 
 
         if (_recallCurrentCooldown > 0)

@@ -93,8 +93,7 @@ public class PlayerVisual : NetworkBehaviour
         if(_findRace)
         {
             // Adjust our race model
-            GameObject _rModel = Instantiate(_findRace._raceModel);
-            _raceModelObject = _rModel;
+            _raceModelObject = Instantiate(_findRace._raceModel);
 
             _raceModelObject.transform.SetParent(_raceModelContainer);
 
