@@ -34,7 +34,7 @@ public class Creep : NetworkBehaviour
 		this._creepLevel = this._scriptCreep._creepLevel;
 		this._statStruct = this._scriptCreep._creepStatStruct;
 		this._combatElement = this._scriptCreep._combatElement;
-		float num = this._scriptCreep._creepVisualScale;
+		float visualScale = this._scriptCreep._creepVisualScale;
 		this._isSpecialCreep = false;
 		if (!this._suppressSpecialCreepOverride)
 		{
@@ -52,12 +52,12 @@ public class Creep : NetworkBehaviour
 					{
 						this._combatElement = specialCreepOverride._specialCreepCombatElement;
 					}
-					num = specialCreepOverride._specialCreepVisualScale;
+					visualScale = specialCreepOverride._specialCreepVisualScale;
 					break;
 				}
 			}
 		}
-		this._creepObject.transform.localScale = Vector3.one * num;
+		this._creepObject.transform.localScale = Vector3.one * visualScale;
 		this._statusEntity._currentHealth = this._statStruct._maxHealth;
 		this._statusEntity._currentMana = this._statStruct._maxMana;
 		this._statusEntity._currentStamina = this._statStruct._maxStamina;
@@ -78,8 +78,8 @@ public class Creep : NetworkBehaviour
 		}
 		if (this._aggroedNetObj)
 		{
-			Player component = this._aggroedNetObj.GetComponent<Player>();
-			if (!this._aggroedNetObj.gameObject.activeInHierarchy || this._aggroedNetObj.gameObject.scene != base.gameObject.scene || (component && component._currentPlayerCondition != PlayerCondition.Active))
+			Player aggroedPlayer = this._aggroedNetObj.GetComponent<Player>();
+			if (!this._aggroedNetObj.gameObject.activeInHierarchy || this._aggroedNetObj.gameObject.scene != base.gameObject.scene || (aggroedPlayer && aggroedPlayer._currentPlayerCondition != PlayerCondition.Active))
 			{
 				this.Network_aggroedNetObj = null;
 			}
@@ -88,14 +88,14 @@ public class Creep : NetworkBehaviour
 		{
 			return;
 		}
-		Vector3 vector = this._parentCreepSpawner.transform.position - base.transform.position;
-		vector.y = 0f;
-		if (!this._isDeAggroed && vector.magnitude > this._scriptCreep._deAggroThreshold)
+		Vector3 toSpawner = this._parentCreepSpawner.transform.position - base.transform.position;
+		toSpawner.y = 0f;
+		if (!this._isDeAggroed && toSpawner.magnitude > this._scriptCreep._deAggroThreshold)
 		{
 			this._isDeAggroed = true;
 			this.Network_aggroedNetObj = null;
 		}
-		else if (this._isDeAggroed && vector.magnitude <= this._scriptCreep._pathfindParams._wanderingRadius)
+		else if (this._isDeAggroed && toSpawner.magnitude <= this._scriptCreep._pathfindParams._wanderingRadius)
 		{
 			this._isDeAggroed = false;
 		}
@@ -206,8 +206,8 @@ public class Creep : NetworkBehaviour
 		}
 		this._creepBehavior.Behavior_OnHurt();
 		this.Rpc_PlayPainSound();
-		bool flag = this._isSpecialCreep ? this._scriptCreep._specialCreepOverrides[this._specialCreepIndex]._specialCreepImmuneToKnockback : this._scriptCreep._immuneToKnockback;
-		if (!flag && _damage._appliedForce > 0f)
+		bool immuneToKnockback = this._isSpecialCreep ? this._scriptCreep._specialCreepOverrides[this._specialCreepIndex]._specialCreepImmuneToKnockback : this._scriptCreep._immuneToKnockback;
+		if (!immuneToKnockback && _damage._appliedForce > 0f)
 		{
 			this._pathFindCtrl.Disable_Pathfinding(this._knockbackTime);
 			this._creepRB.AddForce(_damage._dir * _damage._appliedForce, ForceMode.VelocityChange);
@@ -218,11 +218,11 @@ public class Creep : NetworkBehaviour
 		{
 			return;
 		}
-		Vector3 vector = _damage._netObj.transform.position - base.transform.position;
-		vector.y = 0f;
-		if (this._scriptCreep._faceTargetWhenHurt && vector != Vector3.zero)
+		Vector3 toAttacker = _damage._netObj.transform.position - base.transform.position;
+		toAttacker.y = 0f;
+		if (this._scriptCreep._faceTargetWhenHurt && toAttacker != Vector3.zero)
 		{
-			base.transform.rotation = Quaternion.LookRotation(vector);
+			base.transform.rotation = Quaternion.LookRotation(toAttacker);
 		}
 		if (!this._aggroedNetObj && !this._isDeAggroed && _damage._netObj.GetComponent<Player>())
 		{
@@ -243,13 +243,13 @@ public class Creep : NetworkBehaviour
 		this._creepSubCollider.enabled = false;
 		this.Disable_AttackColliders();
 		this._creepBehavior.Behavior_OnDeath();
-		NetworkIdentity networkIdentity = null;
+		NetworkIdentity taggedID = null;
 		if (this._playerTagged)
 		{
-			networkIdentity = this._playerTagged.netIdentity;
+			taggedID = this._playerTagged.netIdentity;
 			this._playerTagged.GetComponent<PlayerStats>().Server_AddExperience(this._statStruct._experience);
 		}
-		this.Server_DropItems(networkIdentity);
+		this.Server_DropItems(taggedID);
 		this._playerTagged = null;
 		this._isDeAggroed = false;
 		this.Network_aggroedNetObj = null;
@@ -259,30 +259,30 @@ public class Creep : NetworkBehaviour
 
 	private void Server_DropItems(NetworkIdentity _taggedID)
 	{
-		int num = this._scriptCreep._medianCurrencyDrop;
-		int num2 = this._scriptCreep._currencyDropRange;
-		ItemDrop[] array = this._scriptCreep._itemDrops;
+		int medianCurrencyDrop = this._scriptCreep._medianCurrencyDrop;
+		int currencyDropRange = this._scriptCreep._currencyDropRange;
+		ItemDrop[] itemDrops = this._scriptCreep._itemDrops;
 		if (this._isSpecialCreep)
 		{
 			SpecialCreepOverride specialCreepOverride = this._scriptCreep._specialCreepOverrides[this._specialCreepIndex];
-			num = specialCreepOverride._medianCurrencyDrop;
-			num2 = specialCreepOverride._currencyDropRange;
-			array = specialCreepOverride._itemDrops;
+			medianCurrencyDrop = specialCreepOverride._medianCurrencyDrop;
+			currencyDropRange = specialCreepOverride._currencyDropRange;
+			itemDrops = specialCreepOverride._itemDrops;
 		}
-		int num3 = UnityEngine.Random.Range(num - num2, num + num2 + 1);
-		if (num > 0 && num3 > 0)
+		int droppedCurrency = UnityEngine.Random.Range(medianCurrencyDrop - currencyDropRange, medianCurrencyDrop + currencyDropRange + 1);
+		if (medianCurrencyDrop > 0 && droppedCurrency > 0)
 		{
-			ItemObject.Server_DropItemObject(default(ItemStruct), num3, base.transform.position, base.gameObject.scene, _taggedID);
+			ItemObject.Server_DropItemObject(default(ItemStruct), droppedCurrency, base.transform.position, base.gameObject.scene, _taggedID);
 		}
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < itemDrops.Length; i++)
 		{
-			if (array[i]._item && UnityEngine.Random.value <= array[i]._dropChance)
+			if (itemDrops[i]._item && UnityEngine.Random.value <= itemDrops[i]._dropChance)
 			{
 				ItemStruct itemStruct = new ItemStruct
 				{
-					_itemName = array[i]._item._itemName,
+					_itemName = itemDrops[i]._item._itemName,
 					_quantity = 1,
-					_maxQuantity = array[i]._item._maxStackAmount
+					_maxQuantity = itemDrops[i]._item._maxStackAmount
 				};
 				ItemObject.Server_DropItemObject(itemStruct, 0, base.transform.position, base.gameObject.scene, _taggedID);
 			}
