@@ -26,17 +26,17 @@ public class RaycastPathFinder : MonoBehaviour
 			return;
 		}
 		PathfindingParams pathfindParams = this._creep._scriptCreep._pathfindParams;
-		float num = pathfindParams._aggroMovementSpeed;
-		Vector3 vector;
+		float moveSpeed = pathfindParams._aggroMovementSpeed;
+		Vector3 targetPosition;
 		if (this._creep.Network_aggroedNetObj)
 		{
 			this._target = this._creep.Network_aggroedNetObj.transform;
-			vector = this._target.position;
+			targetPosition = this._target.position;
 		}
 		else if (this._creep._isDeAggroed && this._creep._parentCreepSpawner)
 		{
 			this._target = this._creep._parentCreepSpawner.transform;
-			vector = this._target.position;
+			targetPosition = this._target.position;
 		}
 		else if (this._pathFindNodes.Length != 0)
 		{
@@ -47,49 +47,49 @@ public class RaycastPathFinder : MonoBehaviour
 				this._currentNodeIndex = (this._currentNodeIndex + 1) % this._pathFindNodes.Length;
 			}
 			this._target = this._pathFindNodes[this._currentNodeIndex];
-			vector = this._target.position;
-			num = pathfindParams._movementSpeed;
+			targetPosition = this._target.position;
+			moveSpeed = pathfindParams._movementSpeed;
 		}
 		else
 		{
 			this._target = null;
-			num = pathfindParams._movementSpeed;
+			moveSpeed = pathfindParams._movementSpeed;
 			if (this._creep._suppressWandererBehavior || !pathfindParams._wanderingPathfinder)
 			{
-				vector = base.transform.position;
+				targetPosition = base.transform.position;
 			}
 			else
 			{
 				this._wanderBuffer -= Time.deltaTime;
 				if (this._wanderBuffer <= 0f || this._blocked)
 				{
-					Vector3 a = this._creep._parentCreepSpawner ? this._creep._parentCreepSpawner.transform.position : base.transform.position;
-					Vector2 vector2 = UnityEngine.Random.insideUnitCircle * pathfindParams._wanderingRadius;
-					this._wanderPoint = a + new Vector3(vector2.x, 0f, vector2.y);
+					Vector3 wanderCenter = this._creep._parentCreepSpawner ? this._creep._parentCreepSpawner.transform.position : base.transform.position;
+					Vector2 wanderOffset = UnityEngine.Random.insideUnitCircle * pathfindParams._wanderingRadius;
+					this._wanderPoint = wanderCenter + new Vector3(wanderOffset.x, 0f, wanderOffset.y);
 					if (this._wanderBuffer <= 0f)
 					{
 						this._creep.Rpc_PlayIdleSound();
 					}
 					this._wanderBuffer = UnityEngine.Random.Range(pathfindParams._wanderResetFloor, pathfindParams._wanderResetCeiling);
 				}
-				vector = this._wanderPoint;
+				targetPosition = this._wanderPoint;
 			}
 		}
-		Vector3 vector3 = vector - base.transform.position;
-		vector3.y = 0f;
-		bool flag = vector3.magnitude <= pathfindParams._stoppingDistance;
-		this._isStoppedAndNearTarget = flag && this._target;
-		if (vector3.magnitude > 0.01f)
+		Vector3 toTarget = targetPosition - base.transform.position;
+		toTarget.y = 0f;
+		bool isNearTarget = toTarget.magnitude <= pathfindParams._stoppingDistance;
+		this._isStoppedAndNearTarget = isNearTarget && this._target;
+		if (toTarget.magnitude > 0.01f)
 		{
-			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(vector3), pathfindParams._turnSpeed * Time.deltaTime);
+			base.transform.rotation = Quaternion.Slerp(base.transform.rotation, Quaternion.LookRotation(toTarget), pathfindParams._turnSpeed * Time.deltaTime);
 		}
-		this._blocked = !flag && base.gameObject.scene.GetPhysicsScene().Raycast(base.transform.position, vector3.normalized, this.marginCollision, LayerMask.GetMask(new string[]
+		this._blocked = !isNearTarget && base.gameObject.scene.GetPhysicsScene().Raycast(base.transform.position, toTarget.normalized, this.marginCollision, LayerMask.GetMask(new string[]
 		{
 			"Default",
 			"Ground"
 		}), QueryTriggerInteraction.Ignore);
-		Vector3 vector4 = (flag || this._blocked) ? Vector3.zero : (vector3.normalized * num);
-		this._rb.velocity = new Vector3(vector4.x, this._rb.velocity.y, vector4.z);
+		Vector3 moveVelocity = (isNearTarget || this._blocked) ? Vector3.zero : (toTarget.normalized * moveSpeed);
+		this._rb.velocity = new Vector3(moveVelocity.x, this._rb.velocity.y, moveVelocity.z);
 	}
 
 	public void Disable_Pathfinding(float _time)
