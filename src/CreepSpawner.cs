@@ -53,12 +53,12 @@ public class CreepSpawner : NetworkBehaviour
 			return;
 		}
 		PhysicsScene physicsScene = this.gameObject.scene.GetPhysicsScene();
-		Collider[] array = new Collider[1];
-		physicsScene.OverlapSphere(base.transform.position, this._distanceDetectionRadius, array, LayerMask.GetMask(new string[]
+		Collider[] nearbyPlayers = new Collider[1];
+		physicsScene.OverlapSphere(base.transform.position, this._distanceDetectionRadius, nearbyPlayers, LayerMask.GetMask(new string[]
 		{
 			"PlayerObject"
 		}), QueryTriggerInteraction.Collide);
-		if (this._spawnByDistance && array[0] == null)
+		if (this._spawnByDistance && nearbyPlayers[0] == null)
 		{
 			if (base.IsInvoking("Init_SpawnCreep"))
 			{
@@ -66,7 +66,7 @@ public class CreepSpawner : NetworkBehaviour
 			}
 			this.Remove_AllSpawnedCreeps();
 		}
-		if (this._spawnByDistance && array[0] != null)
+		if (this._spawnByDistance && nearbyPlayers[0] != null)
 		{
 			this.Handle_SpawnBehavior_PostEvaluation_One();
 			this.Handle_SpawnBehavior_PostEvaluation_Two();
@@ -146,32 +146,32 @@ public class CreepSpawner : NetworkBehaviour
 	public void Init_SpawnCreep()
 	{
 		PhysicsScene physicsScene = this.gameObject.scene.GetPhysicsScene();
-		Vector3 vector = base.transform.position + UnityEngine.Random.insideUnitSphere * this._spawnRadius;
-		vector.y = base.transform.position.y + 12.5f;
+		Vector3 spawnRayOrigin = base.transform.position + UnityEngine.Random.insideUnitSphere * this._spawnRadius;
+		spawnRayOrigin.y = base.transform.position.y + 12.5f;
 		RaycastHit raycastHit;
-		if (physicsScene.Raycast(vector, Vector3.down, out raycastHit, float.PositiveInfinity, LayerMask.GetMask(new string[]
+		if (physicsScene.Raycast(spawnRayOrigin, Vector3.down, out raycastHit, float.PositiveInfinity, LayerMask.GetMask(new string[]
 		{
 			"Ground"
 		}), QueryTriggerInteraction.UseGlobal))
 		{
 			ScriptableCreep creepToSpawn = this._creepToSpawn;
-			GameObject gameObject = UnityEngine.Object.Instantiate<GameObject>(AtlyssNetworkManager._current._networkObjectLibrary._creepObject);
-			gameObject.transform.position = raycastHit.point + Vector3.up * 3.65f;
+			GameObject creepObject = UnityEngine.Object.Instantiate<GameObject>(AtlyssNetworkManager._current._networkObjectLibrary._creepObject);
+			creepObject.transform.position = raycastHit.point + Vector3.up * 3.65f;
 			if (this._setSpawnerRotationOnSpawn)
 			{
-				gameObject.transform.rotation = base.transform.rotation;
+				creepObject.transform.rotation = base.transform.rotation;
 			}
 			else
 			{
-				gameObject.transform.rotation = Quaternion.Euler(new Vector3(0f, UnityEngine.Random.Range(0, 360), 0f));
+				creepObject.transform.rotation = Quaternion.Euler(new Vector3(0f, UnityEngine.Random.Range(0, 360), 0f));
 			}
-			Creep component = gameObject.GetComponent<Creep>();
-			RaycastPathFinder raycastPathFinder = component.GetComponent<RaycastPathFinder>();
-			component._scriptCreep = creepToSpawn;
-			component.Network_creepBaseName = creepToSpawn._creepName;
-			component._suppressSpecialCreepOverride = this._suppressSpecialCreepOverride;
-			component._suppressWandererBehavior = this._suppressWandererBehavior;
-			component._parentCreepSpawner = this;
+			Creep creep = creepObject.GetComponent<Creep>();
+			RaycastPathFinder raycastPathFinder = creep.GetComponent<RaycastPathFinder>();
+			creep._scriptCreep = creepToSpawn;
+			creep.Network_creepBaseName = creepToSpawn._creepName;
+			creep._suppressSpecialCreepOverride = this._suppressSpecialCreepOverride;
+			creep._suppressWandererBehavior = this._suppressWandererBehavior;
+			creep._parentCreepSpawner = this;
 			raycastPathFinder.marginCollision = this._wallDetectionMargin;
 			if (this._pathFindNodes.Length != 0)
 			{
@@ -179,21 +179,21 @@ public class CreepSpawner : NetworkBehaviour
 				raycastPathFinder._target = this._pathFindNodes[0];
 				raycastPathFinder._timeBetweenNodes = this._timeBetweenNodes;
 			}
-			this._spawnedCreeps.Add(component);
-			SceneManager.MoveGameObjectToScene(gameObject, this.gameObject.scene);
-			NetworkServer.Spawn(gameObject);
+			this._spawnedCreeps.Add(creep);
+			SceneManager.MoveGameObjectToScene(creepObject, this.gameObject.scene);
+			NetworkServer.Spawn(creepObject);
 			if (this._aggroApplyRadius > 0f)
 			{
-				Collider[] array = new Collider[5];
-				physicsScene.OverlapSphere(base.transform.position, this._aggroApplyRadius, array, LayerMask.GetMask(new string[]
+				Collider[] nearbyPlayers = new Collider[5];
+				physicsScene.OverlapSphere(base.transform.position, this._aggroApplyRadius, nearbyPlayers, LayerMask.GetMask(new string[]
 				{
 					"PlayerObject"
 				}), QueryTriggerInteraction.Collide);
-				for (int i = 0; i < array.Length; i++)
+				for (int i = 0; i < nearbyPlayers.Length; i++)
 				{
-					if (!(array[i] == null))
+					if (!(nearbyPlayers[i] == null))
 					{
-						component.Network_aggroedNetObj = array[i].gameObject.GetComponent<NetworkIdentity>();
+						creep.Network_aggroedNetObj = nearbyPlayers[i].gameObject.GetComponent<NetworkIdentity>();
 						break;
 					}
 				}
@@ -215,10 +215,10 @@ public class CreepSpawner : NetworkBehaviour
 			{
 				if (!this._spawnedCreeps[i]._respawnBuffer && this._respawnCreeps)
 				{
-					Vector3 vector = base.transform.position + UnityEngine.Random.insideUnitSphere * this._spawnRadius;
-					vector.y = base.transform.position.y + 12.5f;
+					Vector3 spawnRayOrigin = base.transform.position + UnityEngine.Random.insideUnitSphere * this._spawnRadius;
+					spawnRayOrigin.y = base.transform.position.y + 12.5f;
 					RaycastHit raycastHit;
-					if (physicsScene.Raycast(vector, Vector3.down, out raycastHit, float.PositiveInfinity, LayerMask.GetMask(new string[]
+					if (physicsScene.Raycast(spawnRayOrigin, Vector3.down, out raycastHit, float.PositiveInfinity, LayerMask.GetMask(new string[]
 					{
 						"Ground"
 					}), QueryTriggerInteraction.UseGlobal))
