@@ -40,20 +40,20 @@ public class CreepLineOfSight : MonoBehaviour
 					return;
 				}
 			}
-			Player component = other.gameObject.GetComponent<Player>();
-			PlayerStats component2 = other.gameObject.GetComponent<PlayerStats>();
-			NetworkIdentity component3 = other.gameObject.GetComponent<NetworkIdentity>();
-			if (component._currentPlayerCondition != PlayerCondition.Active)
+			Player player = other.gameObject.GetComponent<Player>();
+			PlayerStats playerStats = other.gameObject.GetComponent<PlayerStats>();
+			NetworkIdentity playerIdentity = other.gameObject.GetComponent<NetworkIdentity>();
+			if (player._currentPlayerCondition != PlayerCondition.Active)
 			{
 				return;
 			}
-			if (component2._currentLevel >= this._baseCreep._creepLevel + 5)
+			if (playerStats._currentLevel >= this._baseCreep._creepLevel + 5)
 			{
 				return;
 			}
 			this._baseCreep.Rpc_PlayAggroIcon(AggroIconType.Aggro);
 			this._baseCreep._pathFindCtrl._blocked = false;
-			this._baseCreep.Network_aggroedNetObj = component3;
+			this._baseCreep.Network_aggroedNetObj = playerIdentity;
 		}
 	}
 
@@ -110,25 +110,25 @@ public class CreepLineOfSight : MonoBehaviour
 			this._isInterested = false;
 		}
 		PhysicsScene physicsScene = this.gameObject.scene.GetPhysicsScene();
-		Collider[] array = new Collider[3];
-		physicsScene.OverlapSphere(this._baseCreep.transform.position, this._awarenessRadius, array, LayerMask.GetMask(new string[]
+		Collider[] nearbyPlayers = new Collider[3];
+		physicsScene.OverlapSphere(this._baseCreep.transform.position, this._awarenessRadius, nearbyPlayers, LayerMask.GetMask(new string[]
 		{
 			"PlayerObject"
 		}), QueryTriggerInteraction.Collide);
-		for (int i = 0; i < array.Length; i++)
+		for (int i = 0; i < nearbyPlayers.Length; i++)
 		{
-			if (!(array[i] == null))
+			if (!(nearbyPlayers[i] == null))
 			{
-				if (array[i] != null && !this._isInterested && this._interestBuffer <= 0f)
+				if (nearbyPlayers[i] != null && !this._isInterested && this._interestBuffer <= 0f)
 				{
 					int num = UnityEngine.Random.Range(0, 100);
 					if (num < this._awarenessChance)
 					{
-						if (array[i].gameObject.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active)
+						if (nearbyPlayers[i].gameObject.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active)
 						{
 							continue;
 						}
-						this._pointOfInterestSpot = array[i].transform.position;
+						this._pointOfInterestSpot = nearbyPlayers[i].transform.position;
 						this._pointOfInterestSpot.y = 0f;
 						this._coneCollider.transform.localScale = new Vector3(0f, 0f, 0f);
 						this._baseCreep.Rpc_PlayAggroIcon(AggroIconType.Awareness);
@@ -144,11 +144,11 @@ public class CreepLineOfSight : MonoBehaviour
 		}
 		if (this._isInterested)
 		{
-			Vector3 vector = this._pointOfInterestSpot - this._baseCreep.transform.position;
-			vector.y = 0f;
+			Vector3 toPointOfInterest = this._pointOfInterestSpot - this._baseCreep.transform.position;
+			toPointOfInterest.y = 0f;
 			this._baseCreep._pathFindCtrl._target = null;
 			this._baseCreep._pathFindCtrl.Disable_Pathfinding(0.65f);
-			this._baseCreep.transform.rotation = Quaternion.Lerp(this._baseCreep.transform.rotation, Quaternion.LookRotation(vector), 9.5f * Time.deltaTime);
+			this._baseCreep.transform.rotation = Quaternion.Lerp(this._baseCreep.transform.rotation, Quaternion.LookRotation(toPointOfInterest), 9.5f * Time.deltaTime);
 			this._coneCollider.transform.localScale = Vector3.Lerp(this._coneCollider.transform.localScale, new Vector3(1f, 1.25f, 1f), 3.5f * Time.deltaTime);
 		}
 	}
