@@ -121,8 +121,7 @@ public class CreepLineOfSight : MonoBehaviour
 			{
 				if (nearbyPlayers[i] != null && !this._isInterested && this._interestBuffer <= 0f)
 				{
-					int num = UnityEngine.Random.Range(0, 100);
-					if (num < this._awarenessChance)
+					if (UnityEngine.Random.Range(0, 100) < this._awarenessChance)
 					{
 						if (nearbyPlayers[i].gameObject.GetComponent<Player>()._currentPlayerCondition != PlayerCondition.Active)
 						{
