@@ -68,17 +68,17 @@ public class CreepSpawner : NetworkBehaviour
 		}
 		if (this._spawnByDistance && nearbyPlayers[0] != null)
 		{
-			this.Handle_SpawnBehavior_PostEvaluation_One();
-			this.Handle_SpawnBehavior_PostEvaluation_Two();
+			this.Handle_SpawnBehavior_MultipleCreeps();
+			this.Handle_SpawnBehavior_SingleCreep();
 		}
 		if (!this._spawnByDistance)
 		{
-			this.Handle_SpawnBehavior_PostEvaluation_One();
-			this.Handle_SpawnBehavior_PostEvaluation_Two();
+			this.Handle_SpawnBehavior_MultipleCreeps();
+			this.Handle_SpawnBehavior_SingleCreep();
 		}
 	}
 
-	private void Handle_SpawnBehavior_PostEvaluation_One()
+	private void Handle_SpawnBehavior_MultipleCreeps()
 	{
 		if (this._creepCount <= 1)
 		{
@@ -98,7 +98,7 @@ public class CreepSpawner : NetworkBehaviour
 		}
 	}
 
-	private void Handle_SpawnBehavior_PostEvaluation_Two()
+	private void Handle_SpawnBehavior_SingleCreep()
 	{
 		if (this._creepCount > 1)
 		{
