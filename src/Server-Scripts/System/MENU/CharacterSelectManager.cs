@@ -317,7 +317,7 @@ public class CharacterSelectManager : MonoBehaviour
 
     CharacterSelectListDataEntry Create_CharacterDataEntry(CharacterFile _characterFile)
     {
-        GameObject _newEntryObject = Instantiate(_characterSelectPrefab) as GameObject;
+        GameObject _newEntryObject = Instantiate(_characterSelectPrefab);
         _newEntryObject.transform.SetParent(_characterSelectListContent);
         _newEntryObject.transform.position = Vector3.zero;
         _newEntryObject.transform.localScale = Vector3.one;
