@@ -264,7 +264,7 @@ public class SettingsManager : MonoBehaviour
 
         if(_mainMenuManager._mainMenuCondition == MainMenuCondition.MainMenu)
         {
-            _mainMenuManager.Set_MenuCondition(0);
+            _mainMenuManager.Set_MenuCondition((byte)MainMenuCondition.MainMenu);
         }
     }
 
