@@ -152,8 +152,7 @@ public class InGameUI : MonoBehaviour
 
     public void Init_SettingsMenu()
     {
-        SettingsManager _SETTINGS = SettingsManager._current;
-        _SETTINGS.Open_SettingsMenu();
+        SettingsManager._current.Open_SettingsMenu();
     }
 
     /* ------------- Inquisitive Data -------------- */

@@ -128,8 +128,7 @@ public class CharacterSelectManager : MonoBehaviour
         if(_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect && MainMenuManager._current._mainMenuCondition != MainMenuCondition.CharacterCreation) 
             return;
         
-        InputControlManager _inputHandleMaster = InputControlManager.current;
-        float _horizontalInput = _inputHandleMaster.altHoriz_input;
+        float _horizontalInput = InputControlManager.current.altHoriz_input;
 
         if(_loadCameraEffect)
         {

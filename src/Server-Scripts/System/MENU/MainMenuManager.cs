@@ -165,8 +165,7 @@ public class MainMenuManager : MonoBehaviour
 
     public void Open_SettingsMenu()
     {
-        var _settingsManager = SettingsManager._current;
-        _settingsManager.Open_SettingsMenu();
+        SettingsManager._current.Open_SettingsMenu();
         _mainMenuCanvasObject.SetActive(false);
         _mainMenuSelectionBarObject.SetActive(false);
     }
