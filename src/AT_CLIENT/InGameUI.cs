@@ -304,12 +304,12 @@ public class InGameUI : MonoBehaviour
             }
 
         // Escape Menu Conditional
-        bool _escap_Conditional = (_mainPlayer._inUI &&
+        bool _escapeMenuEnabled = (_mainPlayer._inUI &&
             !TabMenu._current._isOpen &&
             !SettingsManager._current._isOpen &&
             !_mainPlayer._bufferingStatus &&
             !ZoneSelectionManager._current._isOpen);
-        _escapeMenuElement.isEnabled = _escap_Conditional;
+        _escapeMenuElement.isEnabled = _escapeMenuEnabled;
 
         // --------- Current Player Info
 
@@ -376,11 +376,11 @@ public class InGameUI : MonoBehaviour
         _setPrefab.transform.SetParent(_conditionIconContent);
         _setPrefab.transform.position = Vector3.zero;
 
-        var _componentStasher = _setPrefab.GetComponent<ConditionListDataEntry>();
-        _componentStasher._conditionData = _conditionData;
+        var _conditionEntry = _setPrefab.GetComponent<ConditionListDataEntry>();
+        _conditionEntry._conditionData = _conditionData;
 
         // Listing the setPrefab GameObject so we can dispose it later when time's up
-        _conditionDataEntries.Add(_componentStasher);
+        _conditionDataEntries.Add(_conditionEntry);
     }
     // Healthbar and other minor player info handler
     void Handle_PlayerBars(ref GameManager _gm, ref StatStruct _pStatStruct)
