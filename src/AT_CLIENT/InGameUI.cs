@@ -273,9 +273,7 @@ public class InGameUI : MonoBehaviour
         // Chat Window Bundle
         // -----------------------------------------------------------
         // Temporary UI Toggler
-        bool _data_SettingsMenuOpen = SettingsManager._current._isOpen;
-
-        if (_data_SettingsMenuOpen)
+        if (SettingsManager._current._isOpen)
         {
             _mainPlayer._inUI = true;
             CameraFunction._current.unlockedCamera = true;
@@ -290,8 +288,7 @@ public class InGameUI : MonoBehaviour
         }
         else
         {
-            bool _data_LoadScreenEnabled = LoadSceneManager._current._isLoadingScreen;
-            if (_data_LoadScreenEnabled) { _displayUI = false; }
+            if (LoadSceneManager._current._isLoadingScreen) { _displayUI = false; }
             else { _displayUI = true; }
         }
 
