@@ -152,8 +152,7 @@ public class InGameUI : MonoBehaviour
 
     public void Init_SettingsMenu()
     {
-        SettingsManager _SETTINGS = SettingsManager._current;
-        _SETTINGS.Open_SettingsMenu();
+        SettingsManager._current.Open_SettingsMenu();
     }
 
     /* ------------- Inquisitive Data -------------- */
@@ -274,9 +273,7 @@ public class InGameUI : MonoBehaviour
         // Chat Window Bundle
         // -----------------------------------------------------------
         // Temporary UI Toggler
-        bool _data_SettingsMenuOpen = SettingsManager._current._isOpen;
-
-        if (_data_SettingsMenuOpen)
+        if (SettingsManager._current._isOpen)
         {
             _mainPlayer._inUI = true;
             CameraFunction._current.unlockedCamera = true;
@@ -291,8 +288,7 @@ public class InGameUI : MonoBehaviour
         }
         else
         {
-            bool _data_LoadScreenEnabled = LoadSceneManager._current._isLoadingScreen;
-            if (_data_LoadScreenEnabled) { _displayUI = false; }
+            if (LoadSceneManager._current._isLoadingScreen) { _displayUI = false; }
             else { _displayUI = true; }
         }
 
@@ -305,12 +301,12 @@ public class InGameUI : MonoBehaviour
             }
 
         // Escape Menu Conditional
-        bool _escap_Conditional = (_mainPlayer._inUI &&
+        bool _escapeMenuEnabled = (_mainPlayer._inUI &&
             !TabMenu._current._isOpen &&
             !SettingsManager._current._isOpen &&
             !_mainPlayer._bufferingStatus &&
             !ZoneSelectionManager._current._isOpen);
-        _escapeMenuElement.isEnabled = _escap_Conditional;
+        _escapeMenuElement.isEnabled = _escapeMenuEnabled;
 
         // --------- Current Player Info
 
@@ -377,11 +373,11 @@ public class InGameUI : MonoBehaviour
         _setPrefab.transform.SetParent(_conditionIconContent);
         _setPrefab.transform.position = Vector3.zero;
 
-        var _componentStasher = _setPrefab.GetComponent<ConditionListDataEntry>();
-        _componentStasher._conditionData = _conditionData;
+        var _conditionEntry = _setPrefab.GetComponent<ConditionListDataEntry>();
+        _conditionEntry._conditionData = _conditionData;
 
         // Listing the setPrefab GameObject so we can dispose it later when time's up
-        _conditionDataEntries.Add(_componentStasher);
+        _conditionDataEntries.Add(_conditionEntry);
     }
     // Healthbar and other minor player info handler
     void Handle_PlayerBars(ref GameManager _gm, ref StatStruct _pStatStruct)

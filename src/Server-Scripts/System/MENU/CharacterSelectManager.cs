@@ -128,8 +128,7 @@ public class CharacterSelectManager : MonoBehaviour
         if(_mainMenuManager._mainMenuCondition != MainMenuCondition.CharacterSelect && MainMenuManager._current._mainMenuCondition != MainMenuCondition.CharacterCreation) 
             return;
         
-        InputControlManager _inputHandleMaster = InputControlManager.current;
-        float _horizontalInput = _inputHandleMaster.altHoriz_input;
+        float _horizontalInput = InputControlManager.current.altHoriz_input;
 
         if(_loadCameraEffect)
         {
@@ -317,7 +316,7 @@ public class CharacterSelectManager : MonoBehaviour
 
     CharacterSelectListDataEntry Create_CharacterDataEntry(CharacterFile _characterFile)
     {
-        GameObject _newEntryObject = Instantiate(_characterSelectPrefab) as GameObject;
+        GameObject _newEntryObject = Instantiate(_characterSelectPrefab);
         _newEntryObject.transform.SetParent(_characterSelectListContent);
         _newEntryObject.transform.position = Vector3.zero;
         _newEntryObject.transform.localScale = Vector3.one;
