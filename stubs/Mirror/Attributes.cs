@@ -4,7 +4,7 @@ using System;
 namespace Mirror
 {
     public class SyncVarAttribute : Attribute { public string hook; }
-    public class CommandAttribute : Attribute { public bool requiresAuthority = true; }
+    public class CommandAttribute : Attribute { }
     public class ClientRpcAttribute : Attribute { public bool includeOwner = true; }
     public class TargetRpcAttribute : Attribute { }
     public class ServerAttribute : Attribute { }

@@ -12,8 +12,6 @@ namespace Mirror
         public bool autoCreatePlayer = true;
         public GameObject playerPrefab;
 
-        public bool isNetworkActive => NetworkServer.active || NetworkClient.active;
-
         // Unity messages are virtual so a subclass can override them and call base
         public virtual void Awake() => singleton = this;
         public virtual void Start() { }

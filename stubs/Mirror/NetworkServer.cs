@@ -11,7 +11,6 @@ namespace Mirror
         public static bool active { get; private set; }
         public static bool dontListen;
         public static NetworkConnectionToClient localConnection { get; private set; }
-        public static bool localClientActive => localConnection != null;
         public static readonly Dictionary<int, NetworkConnectionToClient> connections = new Dictionary<int, NetworkConnectionToClient>();
         public static readonly Dictionary<uint, NetworkIdentity> spawned = new Dictionary<uint, NetworkIdentity>();
 

@@ -5,7 +5,6 @@ namespace UnityEngine
 {
     public class Animator : Behaviour
     {
-        public float speed = 1f;
         private readonly Dictionary<int, string> _states = new Dictionary<int, string>();
         private readonly Dictionary<string, float> _parameters = new Dictionary<string, float>();
 
@@ -29,9 +28,7 @@ namespace UnityEngine
         public bool GetBool(string name) => GetFloat(name) != 0f;
         public void SetFloat(string name, float value) => _parameters[name] = value;
         public float GetFloat(string name) => _parameters.TryGetValue(name, out float value) ? value : 0f;
-        public void SetInteger(string name, int value) => _parameters[name] = value;
         public void SetTrigger(string name) => _parameters[name] = 1f;
-        public void ResetTrigger(string name) => _parameters[name] = 0f;
     }
 
     public struct AnimatorStateInfo

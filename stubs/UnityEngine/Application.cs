@@ -21,7 +21,6 @@ namespace UnityEngine
         public static string persistentDataPath => DataDir;
         public static string version { get; set; } = "1.0.0";
         public static int targetFrameRate { get; set; } = -1;
-        public static bool isPlaying => true;
         public static void Quit() => quitting?.Invoke();
 
         internal static void Log(string condition, string stackTrace, LogType type, string line)
@@ -38,8 +37,6 @@ namespace UnityEngine
         public static void LogError(object message) => Write(message, LogType.Error);
         public static void LogException(Exception exception) =>
             Application.Log($"{exception.GetType().Name}: {exception.Message}", exception.StackTrace ?? "", LogType.Exception, exception.ToString());
-        public static void DrawRay(Vector3 start, Vector3 dir, Color color = default, float duration = 0f) { }
-        public static void DrawLine(Vector3 start, Vector3 end, Color color = default, float duration = 0f) { }
         static void Write(object message, LogType type)
         {
             string s = message?.ToString() ?? "Null";
@@ -84,11 +81,6 @@ namespace UnityEngine
             using (var doc = JsonDocument.Parse(json)) ReadInto(doc.RootElement, o);
             Engine.Defaults(o);
             return o;
-        }
-        public static void FromJsonOverwrite(string json, object objectToOverwrite)
-        {
-            using var doc = JsonDocument.Parse(json);
-            ReadInto(doc.RootElement, objectToOverwrite);
         }
 
         static void WriteObject(Utf8JsonWriter w, object o)

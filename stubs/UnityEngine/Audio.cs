@@ -6,12 +6,6 @@ namespace UnityEngine
     public class AudioClip : Object
     {
         private AudioClip() { }
-        public int samples { get; private set; }
-        public int frequency { get; private set; }
-        public float length => frequency > 0 ? (float)samples / frequency : 0f;
-
-        public static AudioClip Create(string name, int lengthSamples, int channels, int frequency, bool stream) =>
-            new AudioClip { name = name, samples = lengthSamples, frequency = frequency };
     }
 
     public class AudioSource : Behaviour
@@ -19,7 +13,6 @@ namespace UnityEngine
         public AudioClip clip;
         public float pitch = 1f;
         public float volume = 1f;
-        public bool loop;
         private bool _playing;
 
         // Stand-in only: the clip last started by Play or PlayOneShot.

@@ -10,12 +10,11 @@ namespace UnityEngine
 {
     public static class Time
     {
-        internal static double _time, _unscaledTime;
+        internal static double _time;
         public static float deltaTime { get; private set; }
         public static float unscaledDeltaTime { get; private set; }
         public static float fixedDeltaTime { get; set; } = 1f / 60f;
         public static float time => (float)_time;
-        public static float unscaledTime => (float)_unscaledTime;
         public static int frameCount { get; private set; }
         public static float timeScale { get; set; } = 1f;
 
@@ -23,11 +22,10 @@ namespace UnityEngine
         {
             unscaledDeltaTime = 1f / 60f;
             deltaTime = unscaledDeltaTime * timeScale;
-            _unscaledTime += unscaledDeltaTime;
             _time += deltaTime;
             frameCount++;
         }
-        internal static void Reset() { _time = _unscaledTime = 0; deltaTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 1f / 60f; }
+        internal static void Reset() { _time = 0; deltaTime = unscaledDeltaTime = 0; frameCount = 0; timeScale = 1; fixedDeltaTime = 1f / 60f; }
     }
 
     public static class Engine

@@ -41,10 +41,7 @@ namespace UnityEngine
         public static bool GetKeyDown(KeyCode key) => _now.Contains(key) && !_before.Contains(key);
         public static bool GetKeyUp(KeyCode key) => !_now.Contains(key) && _before.Contains(key);
         public static bool GetMouseButton(int button) => GetKey(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonDown(int button) => GetKeyDown(KeyCode.Mouse0 + button);
-        public static bool GetMouseButtonUp(int button) => GetKeyUp(KeyCode.Mouse0 + button);
         public static float GetAxis(string axisName) => _axes.TryGetValue(axisName, out var v) ? v : 0f;
-        public static float GetAxisRaw(string axisName) => GetAxis(axisName);
 
         internal static void BeginFrame()
         {

@@ -35,7 +35,6 @@ namespace UnityEngine
         public static implicit operator bool(Object o) => o is not null && !o._dead;
 
         public static void Destroy(Object obj, float t = 0f) { if (obj is not null) Engine._destroyQueue.Add((obj, Time._time + t)); }
-        public static void DestroyImmediate(Object obj) => Engine.DestroyNow(obj);
         public static void DontDestroyOnLoad(Object target)
         {
             GameObject g = target as GameObject ?? (target as Component)?._go;
@@ -97,7 +96,6 @@ namespace UnityEngine
             _activeSelf = value;
             Engine.RefreshTree(this);
         }
-        public bool CompareTag(string t) => tag == t;
 
         public T AddComponent<T>() where T : Component => (T)AddComponent(typeof(T));
         public Component AddComponent(Type type)
@@ -147,7 +145,6 @@ namespace UnityEngine
         public GameObject gameObject => _go;
         public Transform transform => _go.transform;
         public string tag { get => _go.tag; set => _go.tag = value; }
-        public bool CompareTag(string t) => _go.tag == t;
         public T GetComponent<T>() => _go.GetComponent<T>();
         public Component GetComponent(Type type) => _go.GetComponent(type);
         public T[] GetComponents<T>() => _go.GetComponents<T>();
@@ -167,7 +164,6 @@ namespace UnityEngine
             get => _enabled;
             set { if (_enabled == value) return; _enabled = value; if (this is MonoBehaviour mb) Engine.Refresh(mb); }
         }
-        public bool isActiveAndEnabled => _enabled && _go.activeInHierarchy;
     }
 
     public class MonoBehaviour : Behaviour
@@ -226,9 +222,6 @@ namespace UnityEngine
     {
         internal bool _done = true;
         Action<AsyncOperation> _completed;
-        public bool isDone => _done;
-        public float progress => _done ? 1f : 0f;
-        public bool allowSceneActivation { get; set; } = true;
         // a handler added once the operation is done runs at once, as in Unity
         public event Action<AsyncOperation> completed { add { if (_done) value?.Invoke(this); else _completed += value; } remove => _completed -= value; }
         internal void Complete() { _done = true; var c = _completed; _completed = null; c?.Invoke(this); }

@@ -42,7 +42,6 @@ namespace UnityEngine
 
     public class SkinnedMeshRenderer : Renderer
     {
-        public Mesh sharedMesh;
         [SerializeField] private List<float> m_BlendShapeWeights = new List<float>();
 
         public float GetBlendShapeWeight(int index) => index < m_BlendShapeWeights.Count ? m_BlendShapeWeights[index] : 0f;
@@ -65,7 +64,6 @@ namespace UnityEngine
     public class Shader : Object
     {
         private static readonly Dictionary<string, int> s_Ids = new Dictionary<string, int>();
-        private static readonly Dictionary<string, Shader> s_Shaders = new Dictionary<string, Shader>();
 
         private Shader() { }
 
@@ -76,12 +74,6 @@ namespace UnityEngine
                 if (!s_Ids.TryGetValue(name, out int id)) s_Ids[name] = id = s_Ids.Count + 1;
                 return id;
             }
-        }
-
-        public static Shader Find(string name)
-        {
-            if (!s_Shaders.TryGetValue(name, out Shader shader) || shader == null) s_Shaders[name] = shader = new Shader { name = name };
-            return shader;
         }
     }
 
@@ -101,9 +93,6 @@ namespace UnityEngine
 
         public Texture mainTexture { get => GetTexture("_MainTex"); set => SetTexture("_MainTex", value); }
         public Color color { get => GetColor("_Color"); set => SetColor("_Color", value); }
-
-        public bool HasProperty(string name) => HasProperty(Shader.PropertyToID(name));
-        public bool HasProperty(int nameID) => _properties.ContainsKey(nameID);
 
         public void SetFloat(string name, float value) => SetFloat(Shader.PropertyToID(name), value);
         public void SetFloat(int nameID, float value) => _properties[nameID] = value;
@@ -136,15 +125,12 @@ namespace UnityEngine
     public class Sprite : Object
     {
         private Sprite() { }
-        public Texture2D texture { get; private set; }
-        public static Sprite Create(Texture2D texture, Rect rect, Vector2 pivot) => new Sprite { texture = texture };
     }
 
     public class Light : Behaviour
     {
         public float intensity = 1f;
         public float spotAngle = 30f;
-        public float range = 10f;
         public Color color = Color.white;
         public Texture cookie;
     }

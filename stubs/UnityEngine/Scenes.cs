@@ -21,8 +21,6 @@ namespace UnityEngine.SceneManagement
         public string name => _d?.name;
         public string path => _d?.path;
         public bool isLoaded => _d != null && _d.loaded;
-        public bool IsValid() => isLoaded;
-        public int rootCount => _d?.roots.Count ?? 0;
         public GameObject[] GetRootGameObjects() => _d?.roots.ToArray() ?? Array.Empty<GameObject>();
         public PhysicsScene GetPhysicsScene() => new PhysicsScene(this);
         public static bool operator ==(Scene a, Scene b) => a._d == b._d;
@@ -59,13 +57,8 @@ namespace UnityEngine.SceneManagement
             return d;
         }
 
-        public static int sceneCount => _loaded.Count;
-        public static Scene GetActiveScene() => new Scene(Active);
-        public static bool SetActiveScene(Scene scene) { if (!scene.isLoaded || scene._d == _ddol) return false; _active = scene._d; return true; }
-        public static Scene GetSceneAt(int index) => new Scene(_loaded[index]);
         public static Scene GetSceneByName(string name) => new Scene(_loaded.Find(d => d.name == name || d.path == name));
         public static Scene GetSceneByPath(string path) => new Scene(_loaded.Find(d => d.path == path));
-        public static Scene CreateScene(string sceneName) => new Scene(New(sceneName));
 
         public static void RegisterBuilder(string sceneName, Action builder) => _builders[sceneName] = builder;
 

@@ -12,7 +12,6 @@ namespace UnityEngine.Events
     {
         private List<UnityAction> _calls = new List<UnityAction>();
         public void AddListener(UnityAction call) => _calls.Add(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke() { foreach (UnityAction call in _calls.ToArray()) call(); }
     }
 
@@ -20,7 +19,6 @@ namespace UnityEngine.Events
     {
         private List<UnityAction<T0>> _calls = new List<UnityAction<T0>>();
         public void AddListener(UnityAction<T0> call) => _calls.Add(call);
-        public void RemoveAllListeners() => _calls.Clear();
         public void Invoke(T0 arg0) { foreach (UnityAction<T0> call in _calls.ToArray()) call(arg0); }
     }
 }
@@ -31,7 +29,6 @@ namespace UnityEngine
     {
         public float alpha = 1f;
         public bool interactable = true;
-        public bool blocksRaycasts = true;
     }
 }
 
